@@ -1,0 +1,20 @@
+using ZENRAREN.Models;
+using ZENRAREN.ViewModels;
+using Xamarin.CommunityToolkit.UI.Views.Options;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZENRAREN.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SeancesView : ContentView
+    {
+        public SeancesView()
+        {
+            InitializeComponent();
+
+            // Must be a SeancesViewModel, since the compiled XAML bindings assume that type.
+            this.BindingContext = new SeancesViewModel();
+        }
+    }
+}
