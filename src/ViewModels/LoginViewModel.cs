@@ -153,7 +153,7 @@ namespace ZENRAREN.ViewModels
 				App.user.Pseudo = "<GOD_MODE_CODE>";
 				App.user.Statut = "branorex";
 
-				Utils.SetData("DernierUtilisateur", App.user.Id);
+				Utils.SetData("DernierUtilisateur", App.user.Id, true);
 				Utils.SetData("Email", App.user.Email);
 				Utils.SetData("Pseudo", App.user.Pseudo);
 				Utils.SetData("Statut", "branorex");
@@ -235,7 +235,7 @@ namespace ZENRAREN.ViewModels
 						abo_verifie = true;
 
 						App.user.Id = signup.uid;
-						Utils.SetData("DernierUtilisateur", signup.uid);
+						Utils.SetData("DernierUtilisateur", signup.uid, true);
 
 						signup.pseudo = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(signup.pseudo.ToLower());
 
@@ -354,7 +354,7 @@ namespace ZENRAREN.ViewModels
 						abo_verifie = true;
 
 						App.user.Id = signup.uid;
-						Utils.SetData("DernierUtilisateur", signup.uid);
+						Utils.SetData("DernierUtilisateur", signup.uid, true);
 
 						App.user.Pseudo = Utils.ContainsData("Pseudo") ? Utils.GetData("Pseudo", signup.pseudo) : signup.pseudo;
 
@@ -505,7 +505,7 @@ namespace ZENRAREN.ViewModels
 					Utils.SetData("Pseudo", signup.pseudo);
 					Utils.SetData("Statut", "essai");
 					Utils.SetData("Inscription", signup.timestamp);
-					Utils.SetData("DernierUtilisateur", signup.uid);
+					Utils.SetData("DernierUtilisateur", signup.uid, true);
 					Utils.SetData("AutoLogin", SeSouvenir);
 					Utils.SetData("NbComptes", nbComptes);
 

@@ -201,12 +201,12 @@ namespace ZENRAREN.ViewModels
                 if (showLoader) {
                     await App.mainPageLS.ShowLoader(false);
                 }
-                App.mainPageLS.OpenContent(new ProgrammeViewLS(_id, true), 2, false, showTab: true, createPage: true);
+                App.mainPageLS.OpenContent(new ProgrammeViewLS(_id, true), 2, false, true, true);
             } else {
                 if (showLoader) {
                     await App.mainPage.ShowLoader(false);
                 }
-                App.mainPage.OpenContent(new ProgrammeView(_id, true), 2, false, showTab: true, createPage: true);
+                App.mainPage.OpenContent(new ProgrammeView(_id, true), 2, false, true, true);
             }
         }
 

@@ -128,7 +128,7 @@ namespace ZENRAREN.ViewModels {
 
                 // The name must match an embedded resource. For example, 2 gives
                 // "ZENRAREN.Images.Illustrations.Programmes2.jpg".
-                this.ImageIllustration = ImageSource.FromResource("ZENRAREN.Images.Illustrations.Programmes" + (imgRand).ToString() + ".jpg", null);
+                this.ImageIllustration = ImageSource.FromResource("ZENRAREN.Images.Illustrations.Programmes" + (imgRand).ToString() + ".jpg");
                 this.IllustrationIsVisible = true;
                 this.ProgrammeIsVisible = false;
             }

@@ -75,9 +75,9 @@ namespace ZENRAREN.ViewModels
       Image = (ImageSource)recette.ImagePath;
 
       recetteIdStr = id.ToString();
-      // Favourite ids are kept as one comma-separated string under "FavorisSeances". Membership is
+      // Favourite ids are kept as one comma-separated string under "FavorisRecettes". Membership is
       // tested on the id as text, e.g. "12".
-      string favString = Utils.GetData("FavorisSeances");
+      string favString = Utils.GetData("FavorisRecettes");
       listeFavoris = favString.Split(',').ToList();
       favori = listeFavoris.Contains(recetteIdStr);
       SetStatutFavori();
@@ -226,7 +226,7 @@ namespace ZENRAREN.ViewModels
       // The list is saved first and the flag flipped afterwards, so the opacity follows what was
       // stored.
       string stringList = string.Join(",", listeFavoris);
-      Utils.SetData("FavorisSeances", stringList);
+      Utils.SetData("FavorisRecettes", stringList);
 
       favori = !favori;
       SetStatutFavori();

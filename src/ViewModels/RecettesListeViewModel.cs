@@ -50,7 +50,7 @@ namespace ZENRAREN.ViewModels {
 
             this.RecetteListeItems = new ObservableCollection<RecetteListeItem>();
 
-            String allFavoris = Utils.GetData("FavorisSeances", "");
+            String allFavoris = Utils.GetData("FavorisRecettes", "");
             this.favoris = new List<string>();
             // Stored as comma-separated ids. An empty setting yields one empty entry, which
             // matches no recipe id.
@@ -68,7 +68,7 @@ namespace ZENRAREN.ViewModels {
 
             if (firstLoad){
                 var recetteCategorie = App.data.CategorieRecette(catId);
-                this.ImageIllustration = ImageSource.FromResource("ZENRAREN.Images.Illustrations." + illustrationPlat[catId - 1], null);
+                this.ImageIllustration = ImageSource.FromResource("ZENRAREN.Images.Illustrations." + illustrationPlat[catId - 1]);
                 this.Titre = recetteCategorie.Nom;
             }
             
@@ -81,7 +81,7 @@ namespace ZENRAREN.ViewModels {
             ThemeRecette themeRecette = new ThemeRecette();
 
             if (firstLoad){
-                this.ImageIllustration = ImageSource.FromResource("ZENRAREN.Images.Illustrations." + illustrationTheme[themeId], null);
+                this.ImageIllustration = ImageSource.FromResource("ZENRAREN.Images.Illustrations." + illustrationTheme[themeId]);
                 this.Titre = themeRecette.nomTheme[themeId];
             }
 

@@ -8,7 +8,6 @@ using System.Windows.Input;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit.ObjectModel;
 
 using ZENRAREN.Models;
 using ZENRAREN.Views;
@@ -239,7 +238,7 @@ namespace ZENRAREN.ViewModels
       if(App.landscapeMode)
       {
         await App.mainPageLS.ShowLoader(false);
-        App.mainPageLS.OpenContent(new SeanceViewDesktop(this.Id),3, false, true, true, false);
+        App.mainPageLS.OpenContent(App.desktop ? new SeanceViewDesktop(this.Id) : new SeanceViewLS(this.Id),3, false, true, true, false);
       }
       else
       {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit.ObjectModel;
 
 using ZENRAREN.Models;
 using ZENRAREN.Views;

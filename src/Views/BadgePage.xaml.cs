@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ZENRAREN.Services;
 using ZENRAREN.Models;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;

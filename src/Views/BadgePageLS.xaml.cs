@@ -23,7 +23,7 @@ namespace ZENRAREN.Views {
             // animation.
             MainLayout.IsVisible = false;
 
-            ImageFond.Source = ImageSource.FromResource( "ZENRAREN.Images.Succes.rayons_succes.jpg", null );
+            ImageFond.Source = ImageSource.FromResource( "ZENRAREN.Images.Succes.rayons_succes.jpg" );
 
             string accroche;
             string [] debut;
@@ -60,7 +60,7 @@ namespace ZENRAREN.Views {
                 Encouragements.Text = encouragements[ rnd ] + " !";
             }
             string imageName = "ZENRAREN.Images.Succes." + badge.imageSource;
-            ImageBadge.Source = ImageSource.FromResource( imageName, null );
+            ImageBadge.Source = ImageSource.FromResource( imageName );
             if( fullAnimation ) {
                 AnimeSucces();
             } else {

@@ -3,7 +3,6 @@ using ZENRAREN.Interfaces;
 using ZENRAREN.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.CommunityToolkit.Extensions;
 using System;
 using GoogleCast.Channels;
 using GoogleCast.Models.Media;

@@ -5,10 +5,9 @@ using Xamarin.Essentials;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Net.Http;
-using static ZENRAREN.Views.Pairing.InfosPage;
-using ZENRAREN.Methods.DIDL;
 using ZENRAREN.Models;
-using ZENRAREN.Views.Pairing;
+using System.ComponentModel.DataAnnotations;
+using ZENRAREN.FancyFrame.Extensions;
 
 namespace ZENRAREN.Views
 {
@@ -30,7 +29,10 @@ namespace ZENRAREN.Views
         /// </summary>
         public async void BackPage()
         {
-            App.mainPageLS.HideLoader();
+            if (App.landscapeMode)
+                App.mainPageLS.HideLoader();
+            else
+                App.mainPage.HideLoader();
             await Application.Current.MainPage.Navigation.PopModalAsync(false);
            
         }

@@ -201,7 +201,7 @@ namespace ZENRAREN.Views
         public async void ShowSeanceSilently(int id)
         {
             await App.mainViewModel.ChangeTab(3, true);
-            OpenContent(new SeanceViewDesktop(id), 3, false, true, false, true);
+            OpenContent(App.desktop ? new SeanceViewDesktop(id) : new SeanceViewLS(id), 3, false, true, false, true);
         }
 
         public async void ShowRecetteSilently(int id)

@@ -11,9 +11,14 @@ namespace ZENRAREN.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProgrammeStartViewLS : ContentView
     {
-        public ProgrammeStartViewLS()
+        private Frame Bloc1;
+        private StackLayout Bloc2, Bloc3, StackGauche, StackDroit;
+        private Label Objectifs;
+
+        public ProgrammeStartViewLS(int id)
         {
             InitializeComponent();
+            BindingContext = new ProgrammeStartViewModel(id);
         }
 
         /// <summary>

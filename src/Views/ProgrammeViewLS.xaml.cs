@@ -10,11 +10,14 @@ namespace ZENRAREN.Views
     public partial class ProgrammeViewLS : ContentView
     {
         /// <summary>
-        /// Compiled bindings expect the host to supply a ProgrammeViewModel BindingContext.
+        /// Compiled bindings expect a ProgrammeViewModel BindingContext, created here for the id.
         /// </summary>
-        public ProgrammeViewLS()
+        public ProgrammeViewLS(int id, bool updateStart = false)
         {
             InitializeComponent();
+            // Each instance binds to its own new ProgrammeViewModel, so no state is shared between
+            // views.
+            BindingContext = new ViewModels.ProgrammeViewModel(id, updateStart);
         }
     }
 }

@@ -4,6 +4,17 @@ using ZENRAREN.ViewModels;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using ZENRAREN.Models;
+using ZENRAREN.FancyFrame.Extensions;
+using System.Timers;
+using System.ComponentModel.Design;
+using System.IO.IsolatedStorage;
+using Device = Xamarin.Forms.Device;
+using System.Runtime;
+using ZENRAREN.FancyFrame.Control;
+using Plugin.FilePicker;
 
 namespace ZENRAREN.Views
 {
@@ -35,10 +46,16 @@ namespace ZENRAREN.Views
 
         bool play = true;
 
-        public SeanceViewDesktop(int id)
+        public SeanceViewDesktop()
         {
+            // Bindings expect a SeanceViewModel BindingContext inherited from the parent; none is
+            // set here.
             InitializeComponent();
+            BindableLayout.SetItemTemplate(ListeTags, CreateTagTemplate());
+        }
 
+        public SeanceViewDesktop(int id) : this()
+        {
             vm = new SeanceViewModel(id);
 
             BindingContext = vm;
@@ -290,6 +307,53 @@ namespace ZENRAREN.Views
             AbsoluteLayout.SetLayoutBounds(BoutonLecture, new Rectangle(0.5, topMarginPlayButton, 80, 80));
 
             AbsoluteLayout.SetLayoutFlags(BoutonLecture, AbsoluteLayoutFlags.XProportional);
+        }
+
+        /// <summary>
+        /// Both "AltTextColor" lookups are cast to Color, which throws on null, so that key must
+        /// exist whenever a tile is built.
+        /// </summary>
+        private DataTemplate CreateTagTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var label = new Label
+                {
+                    LineBreakMode = LineBreakMode.NoWrap,
+                    TextColor = (Color)FindResource("AltTextColor"),
+                    Style = (Style)FindResource("NormalFont"),
+                    FontSize = 12,
+                    TextTransform = TextTransform.Uppercase,
+                    VerticalOptions = LayoutOptions.Center,
+                    HorizontalOptions = LayoutOptions.Center
+                };
+                label.SetBinding(Label.TextProperty, nameof(Tag.Nom));
+
+                // The right and bottom margin of 10 spaces neighbouring tiles.
+                return new Frame
+                {
+                    CornerRadius = 5,
+                    HasShadow = false,
+                    BackgroundColor = Color.Transparent,
+                    BorderColor = (Color)FindResource("AltTextColor"),
+                    Margin = new Thickness(0, 0, 10, 10),
+                    Padding = new Thickness(15, 5),
+                    Content = label
+                };
+            });
+        }
+
+        /// <summary>
+        /// Local resources win over the application's, and the method returns null when neither
+        /// holds the key.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+                return value;
+            return null;
         }
     }
 }

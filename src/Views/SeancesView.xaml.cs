@@ -1,6 +1,5 @@
 using ZENRAREN.Models;
 using ZENRAREN.ViewModels;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
