@@ -260,6 +260,8 @@ namespace ZENRAREN.Views
             };
 
             entry.SetBinding(Entry.TextProperty, bindingPath);
+            // Nommée comme son champ, comme le ferait un x:Name.
+            entry.StyleId = bindingPath;
             entry.ClearButtonVisibility = ClearButtonVisibility.WhileEditing;
             entry.HorizontalOptions = LayoutOptions.FillAndExpand;
             entry.VerticalOptions = LayoutOptions.Center;
