@@ -1,0 +1,139 @@
+// Les outils des tests : le serveur stand-in (stubs/Server) lancé sur un port libre de la boucle
+// locale avec un dossier de données neuf, ses comptes ajoutés par sa propre commande, et le
+// téléphone stand-in (stubs/Device) lancé comme processus fils, avec son propre --data, qui reçoit
+// des commandes sur son entrée standard et dont on lit ce qu'il imprime.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace ZENRAREN.Tests
+{
+    [CollectionDefinition("Serveur")]
+    public class CollectionServeur : ICollectionFixture<Serveur> { }
+
+    public sealed class Serveur : IDisposable
+    {
+        public string Url { get; }
+        public string Donnees { get; }
+        readonly Process processus;
+        readonly List<string> dossiers = new List<string>();
+
+        // Les dll construites avec les tests (voir ZENRAREN.Tests.csproj)
+        public static string Dll(string projet) =>
+            typeof(Serveur).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == projet).Value;
+
+        public Serveur()
+        {
+            var ecoute = new TcpListener(IPAddress.Loopback, 0);
+            ecoute.Start();
+            int port = ((IPEndPoint)ecoute.LocalEndpoint).Port;
+            ecoute.Stop();
+            Url = "http://127.0.0.1:" + port;
+            Donnees = NouveauDossier();
+            processus = Lance(Dll("Server"), "--urls", Url, "--data", Donnees);
+            processus.BeginOutputReadLine();
+            processus.BeginErrorReadLine();
+            using (var http = new HttpClient())
+                for (var fin = DateTime.Now.AddSeconds(60); ; Thread.Sleep(200))
+                {
+                    try
+                    {
+                        if (http.GetAsync(Url + "/app/json/update").Result.IsSuccessStatusCode)
+                            break;
+                    }
+                    catch (AggregateException) { }
+                    if (processus.HasExited || DateTime.Now > fin)
+                        throw new Exception("le serveur stand-in ne répond pas sur " + Url);
+                }
+        }
+
+        public string NouveauDossier()
+        {
+            var d = Path.Combine(Path.GetTempPath(), "zenraren-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(d);
+            dossiers.Add(d);
+            return d;
+        }
+
+        // Un fichier livré avec le serveur (son contenu, data/)
+        public static string Contenu(string nom) => File.ReadAllText(Path.Combine(Path.GetDirectoryName(Dll("Server")), "data", nom));
+
+        // account add EMAIL PASSWORD PSEUDO (--club [--invite] | --app [--subscribed])
+        public void Compte(params string[] arguments)
+        {
+            using (var p = Lance(Dll("Server"), new[] { "--data", Donnees, "account", "add" }.Concat(arguments).ToArray()))
+            {
+                string sortie = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                Assert.True(p.ExitCode == 0, "account add " + string.Join(" ", arguments) + " : " + sortie);
+            }
+        }
+
+        // Lance le téléphone sur ce serveur (un --data neuf si les options n'en donnent pas), lui
+        // passe les commandes (une par ligne) puis la fin de l'entrée, et rend ce qu'il a imprimé
+        public string Appareil(string commandes, params string[] options)
+        {
+            var arguments = new List<string> { "--server", Url };
+            if (!options.Contains("--data"))
+                arguments.AddRange(new[] { "--data", NouveauDossier() });
+            arguments.AddRange(options);
+            using (var p = Lance(Dll("Device"), arguments.ToArray()))
+            {
+                var erreurs = p.StandardError.ReadToEndAsync();
+                var sortie = p.StandardOutput.ReadToEndAsync();
+                try
+                {
+                    p.StandardInput.Write(commandes);
+                    p.StandardInput.Close();
+                }
+                catch (IOException) { }   // arrêté avant de lire : son code et sa sortie le disent
+
+                if (!p.WaitForExit(300000))
+                {
+                    p.Kill(true);
+                    throw new TimeoutException("le téléphone ne s'est pas arrêté :\n" + sortie.Result);
+                }
+                Assert.True(p.ExitCode == 0, "le téléphone s'est arrêté sur le code " + p.ExitCode + " :\n" + sortie.Result + erreurs.Result);
+                return sortie.Result + erreurs.Result;
+            }
+        }
+
+        // Les écrans imprimés, dans l'ordre : de "== Page ==" à "== end =="
+        public static List<string> Ecrans(string sortie) =>
+            Regex.Matches(sortie, @"^== (?!end ==).*?^== end ==$", RegexOptions.Multiline | RegexOptions.Singleline).Select(m => m.Value).ToList();
+
+        static Process Lance(string dll, params string[] arguments)
+        {
+            var info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = Path.GetDirectoryName(dll),
+            };
+            info.ArgumentList.Add(dll);
+            foreach (var a in arguments)
+                info.ArgumentList.Add(a);
+            return Process.Start(info);
+        }
+
+        public void Dispose()
+        {
+            if (!processus.HasExited)
+                processus.Kill(true);
+            processus.Dispose();
+            foreach (var d in dossiers)
+                try { Directory.Delete(d, true); } catch (IOException) { }
+        }
+    }
+}
