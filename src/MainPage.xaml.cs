@@ -216,6 +216,7 @@ namespace ZENRAREN
             currentStack.Children.RemoveAt(lastChild);
             (currentStack.Children[lastChild-1] as ContentView).IsVisible = true;
             currentContentView  = previousContentView[lastChild-1];
+            previousContentView.RemoveAt(lastChild-1);
             OnContentAppearing(currentContentView);
             canRefresh          = true;
         }

@@ -135,6 +135,9 @@ namespace ZENRAREN.ViewModels
 
                 App.profilViewModel.UpdateUserImage(path);
 
+                for(int i = 0; i < App.miniProfilViewModel.Count; i++)
+                    App.miniProfilViewModel[i].UpdateUserImage(path, false);
+
                 Utils.Print("Photo de la galerie sélectionnée: " + path);
             }
             catch (Exception ex)
@@ -149,7 +152,7 @@ namespace ZENRAREN.ViewModels
 
         void UpdateUserInfos()
         {
-            if (Pseudo != "") 
+            if (!string.IsNullOrEmpty(Pseudo)) 
             {
                 
                 Utils.SetData("Pseudo", Pseudo);
@@ -195,11 +198,11 @@ namespace ZENRAREN.ViewModels
                     App.user.Poids = weight;
 
                     float initial = Utils.GetData("PoidsInitial", 0.0f);
-                    float variation = initial - weight;
+                    float variation = weight - initial;
 
                     // Stored as current minus initial. A baseline of 80 and a new weight of 78
                     // gives -2.
-                    Utils.SetData("VariationPoids", -variation);
+                    Utils.SetData("VariationPoids", variation);
 
                     Utils.Print("Mise à jour poids : " + tmpWeight);
                 }

@@ -170,6 +170,7 @@ namespace ZENRAREN.ViewModels
 		async void VerifieAbonnementClub()
 		{
 			Utils.Print("Vérification Login Club");
+			compteZendenor = continueVerif = false;
 
 			var loginData = new LoginData()
 			{
@@ -348,6 +349,8 @@ namespace ZENRAREN.ViewModels
 						}
 
 						Utils.Print($"Erreur verif branorex: {errorStr}");
+						AfficheErreur();
+						return;
 					}
 					else if (signup.abonne)
 					{

@@ -10,7 +10,7 @@
 // - la part du rendu : la page montrée (taille, Appearing/Disappearing), les défilements demandés
 //   achevés tout de suite, les alertes et feuilles d'actions montrées et attendant une réponse ;
 // - l'écran en texte, imprimé après chaque commande lue sur l'entrée standard, une par ligne :
-//   tap TEXTE|NOM, type NOM|INDICATION TEXTE, check NOM, answer BOUTON, back, wait MS, screen, quit.
+//   tap TEXTE[ #N]|NOM, type NOM|INDICATION|TEXTE_MONTRÉ TEXTE, check NOM, answer BOUTON, back, wait MS, screen [colors], quit.
 // dotnet run --project stubs/Device -- [--idiom phone|tablet|desktop] [--server URL] [--data DIR]
 //   [--display LxH@DENSITE] [--offline] [--camera FICHIER] [--gallery FICHIER] [--cast NOM[,NOM]]
 using System;
@@ -41,6 +41,7 @@ namespace ZENRAREN.Appareil
         static Application app;
         static Page affichee;
         static InputView focalisee;
+        static bool couleurs;                                                  // "screen colors" : chaque label avec la couleur de son texte
         static Size ecran;                                                     // en unités indépendantes de la densité
 
         static int Main(string[] args)
@@ -174,6 +175,7 @@ namespace ZENRAREN.Appareil
                 string reste = espace < 0 ? "" : ligne.Substring(espace + 1).Trim();
                 if (verbe == "quit")
                     break;
+                couleurs = verbe == "screen" && reste == "colors";
                 bool fin = false;
                 if (verbe == "wait")
                     Thread.Sleep(int.Parse(reste));
@@ -294,7 +296,8 @@ namespace ZENRAREN.Appareil
             InputView entree = null;
             string cle = "";
             foreach (var vu in Elements(PageAffichee()))
-                foreach (var c in vu.E is InputView iv ? new[] { iv.StyleId, iv.Placeholder } : new string[0])
+                // L'entrée par son nom, son indication ou le texte qu'elle montre (une entrée sans nom ni indication)
+                foreach (var c in vu.E is InputView iv ? new[] { iv.StyleId, iv.Placeholder, iv.Text } : new string[0])
                     if (!string.IsNullOrEmpty(c) && c.Length > cle.Length && (reste == c || reste.StartsWith(c + " ")))
                     {
                         entree = (InputView)vu.E;
@@ -409,7 +412,7 @@ namespace ZENRAREN.Appareil
                     return;
                 case Label l:
                     if (!string.IsNullOrEmpty(l.Text))
-                        Ajoute("label", l.Text);
+                        Ajoute("label", l.Text, couleurs ? l.Text + " (" + l.TextColor.ToHex() + ")" : null);
                     return;
                 case Button b:
                     Ajoute("button", b.Text, b.Text ?? (b.ImageSource == null ? null : "image " + Image(b.ImageSource)));
@@ -442,8 +445,11 @@ namespace ZENRAREN.Appareil
                 Parcourt(enfant, vus);
         }
 
+        // "TEXTE #N" : le N-ième des éléments qui portent ce texte (deux boutons "Contacter"...)
         static Vu Cherche(List<Vu> vus, string quoi) =>
             vus.FirstOrDefault(v => v.Texte?.Trim() == quoi || v.E.StyleId == quoi || (v.E is InputView iv && iv.Placeholder == quoi))
+            ?? (quoi.LastIndexOf(" #") is int i && i > 0 && int.TryParse(quoi.Substring(i + 2), out int n)
+                ? vus.Where(v => v.Texte?.Trim() == quoi.Substring(0, i)).ElementAtOrDefault(n - 1) : null)
             ?? vus.FirstOrDefault(v => v.Texte != null && v.Texte.Contains(quoi));
 
         // Une image : son nom de ressource (marqué s'il manque à l'assemblage), son fichier ou son URL
