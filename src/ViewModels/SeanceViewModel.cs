@@ -460,11 +460,15 @@ namespace ZENRAREN.ViewModels
             {
                 seanceView.RemoveVideo();
             }
-            // Only portrait pushes the full-screen page; landscape just removes the embedded
-            // player.
+            // The full-screen page gets the session view of the current orientation, which it
+            // marks on its way back.
             if (!App.landscapeMode)
             {
                 await Application.Current.MainPage.Navigation.PushModalAsync(new VideoPage(streamInfo, seanceView));
+            }
+            else
+            {
+                await Application.Current.MainPage.Navigation.PushModalAsync(new VideoPage(streamInfo, seanceViewLS));
             }
         }
 

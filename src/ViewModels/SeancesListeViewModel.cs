@@ -197,7 +197,7 @@ namespace ZENRAREN.ViewModels
       {
         SeanceListeItem item = SeanceListeItems[index];
         item.Favori = value;
-        item.Termine = (!value) ? !favoris.Contains(seanceIdStr) : false;
+        item.Termine = (!value) ? Utils.GetData("SeancesVues").Split(',').Contains(id.ToString()) : false;
         // SeanceListeItem does not notify its own properties, so writing the item back to its
         // index is what makes the collection report a change.
         SeanceListeItems[index] = item;
@@ -210,7 +210,7 @@ namespace ZENRAREN.ViewModels
       if(index >= 0)
       {
         SeanceListeItem item = SeanceListeItems[index];
-        item.Termine = favoris.Contains(seanceIdStr) ? false : true;
+        item.Termine = Utils.GetData("FavorisSeances").Split(',').Contains(id.ToString()) ? false : true;
         SeanceListeItems[index] = item;
       }
     }

@@ -27,6 +27,7 @@ namespace ZENRAREN.Views
         private bool firstLoad = true;
         private PageView currentPageView;
         private SeanceViewDesktop dernierScriptSeance;
+        private SeanceViewLS dernierScriptSeanceLS;
 
         public MainPageLS()
         {
@@ -120,6 +121,11 @@ namespace ZENRAREN.Views
                         dernierScriptSeance.RemoveVideo();
                         dernierScriptSeance = null;
                     }
+                    if(dernierScriptSeanceLS != null)
+                    {
+                        dernierScriptSeanceLS.RemoveVideo();
+                        dernierScriptSeanceLS = null;
+                    }
 
                     currentStack.Children.Add(pageView.contentView);
                     currentContentView = pageView.contentView;
@@ -188,6 +194,10 @@ namespace ZENRAREN.Views
             if(contentView is SeanceViewDesktop)
             {
                 dernierScriptSeance = (SeanceViewDesktop)contentView;
+            }
+            if(contentView is SeanceViewLS)
+            {
+                dernierScriptSeanceLS = (SeanceViewLS)contentView;
             }
         }
 

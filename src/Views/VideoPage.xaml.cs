@@ -14,6 +14,7 @@ namespace ZENRAREN.Views
     {
         StreamInfo _streamInfo;
         SeanceView _seanceView;
+        SeanceViewLS _seanceViewLS;
         public bool OptionsEcran { get; set; }
         public bool SpinnerRunning { get; set; } = true;
         public bool BoutonOptions { get; set; } = true;
@@ -32,6 +33,12 @@ namespace ZENRAREN.Views
             
             VideoFS.Source = streamInfo.FullStream;
             VideoFS.Volume = 1.0;
+        }
+
+        // Sur tablette (paysage), la vue de la séance est une SeanceViewLS
+        public VideoPage(StreamInfo streamInfo, SeanceViewLS sv) : this(streamInfo, (SeanceView)null)
+        {
+            _seanceViewLS = sv;
         }
 
         void OnMediaOpened(object sender, EventArgs e)
@@ -182,15 +189,20 @@ namespace ZENRAREN.Views
         {
             base.OnDisappearing();
 
-            var mainPage = App.mainPage;
-            mainPage.HideLoader();
+            if (App.landscapeMode)
+                App.mainPageLS.HideLoader();
+            else
+                App.mainPage.HideLoader();
         }
 
         public async void OnBackPage()
         {
             var mainPage = App.mainPage;
             // The loader shown here is hidden again in OnDisappearing once the page has left.
-            await mainPage.ShowLoader(false);
+            if (App.landscapeMode)
+                await App.mainPageLS.ShowLoader(false);
+            else
+                await mainPage.ShowLoader(false);
 
             VideoFS.Pause();
 
@@ -198,14 +210,17 @@ namespace ZENRAREN.Views
             {
                 DependencyService.Get<IRotate>().SetOrientationPortrait();
                 DependencyService.Get<IStatusBar>().ShowStatusBar();
-            }
 
-            mainPage.DisplayLogoBar(true);
-            mainPage.DisplayTabs(true);
+                mainPage.DisplayLogoBar(true);
+                mainPage.DisplayTabs(true);
+            }
 
             App.videoFullScreen = false;
             // Lets the session view know it is being shown again after full screen.
-            _seanceView.retourDePleinEcran = true;
+            if (App.landscapeMode)
+                _seanceViewLS.retourDePleinEcran = true;
+            else
+                _seanceView.retourDePleinEcran = true;
 
             await Application.Current.MainPage.Navigation.PopModalAsync(false);
         }

@@ -282,7 +282,9 @@ namespace ZENRAREN.Appareil
             for (int i = enfants.Count - 1; i > enfants.IndexOf(vue); i--)
             {
                 var w = enfants[i];
-                if (w.IsVisible && !w.InputTransparent
+                // Ce qui est calé sur un bord de la case (Start, End : un bouton dans un coin) ne couvre pas le reste
+                if (w.IsVisible && !w.InputTransparent && !new[] { w.HorizontalOptions.Alignment, w.VerticalOptions.Alignment }
+                        .Any(a => a == LayoutAlignment.Start || a == LayoutAlignment.End)
                     && Croise(Grid.GetRow(w), Grid.GetRowSpan(w), Grid.GetRow(vue), Grid.GetRowSpan(vue))
                     && Croise(Grid.GetColumn(w), Grid.GetColumnSpan(w), Grid.GetColumn(vue), Grid.GetColumnSpan(vue))
                     && Reaction(w, w) is Action reaction)

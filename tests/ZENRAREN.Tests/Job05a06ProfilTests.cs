@@ -83,7 +83,7 @@ namespace ZENRAREN.Tests
                 + "tap tab_profil.png\ntap Remise en forme express\ntap tab_profil.png\ntap HIIT express #1\n"
                 + "tap app_get_video_thumb\nwait 4000\ntap Séance terminée\nback\ntap tab_profil.png\ntap premier_pas\nback\n"
                 + Edite + "type Pseudo Zorro\ntype Taille 180\ntype Poids 72.5\ntap Enregistrer\n"
-                + Edite + "tap Selfie\nback\n" + Edite + "tap Fichier\ntap chevron-gauche\n",
+                + Edite + "tap Selfie\nback\n" + Edite + "tap Fichier\ntap chevron-gauche\ntap tab_seances.png\n",
                 "--camera", selfie, "--gallery", image);
 
             var profil = Apres(sortie, "tap C'est parti !");
@@ -119,6 +119,8 @@ namespace ZENRAREN.Tests
             Assert.StartsWith("== InfosUserPage ==", Apres(sortie, "tap Selfie"));
             Assert.Contains("image #PhotoProfil: " + Path.Combine(donnees, "cache", "selfie.jpg"), Apres(sortie, "back", 3));
             Assert.Contains("image #PhotoProfil: " + image, Apres(sortie, "tap chevron-gauche"));
+            // et le petit portrait des autres onglets (MiniProfil) le suit
+            Assert.Contains("image: " + image, Apres(sortie, "tap tab_seances.png"));
         }
 
         [Fact]

@@ -67,14 +67,16 @@ namespace ZENRAREN.Tests
         // Un fichier livré avec le serveur (son contenu, data/)
         public static string Contenu(string nom) => File.ReadAllText(Path.Combine(Path.GetDirectoryName(Dll("Server")), "data", nom));
 
-        // account add EMAIL PASSWORD PSEUDO (--club [--invite] | --app [--subscribed])
-        public void Compte(params string[] arguments)
+        // account add EMAIL PASSWORD PSEUDO (--club [--invite] | --app [--subscribed]) ; rend ce qu'il
+        // imprime ("... uid N, ...")
+        public string Compte(params string[] arguments)
         {
             using (var p = Lance(Dll("Server"), new[] { "--data", Donnees, "account", "add" }.Concat(arguments).ToArray()))
             {
                 string sortie = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
                 p.WaitForExit();
                 Assert.True(p.ExitCode == 0, "account add " + string.Join(" ", arguments) + " : " + sortie);
+                return sortie;
             }
         }
 

@@ -2,7 +2,8 @@
 // SeanceViewDesktop use it: setting Source opens it with an HTTP GET; success raises MediaOpened
 // with Duration from the response's Content-Duration header (seconds), failure raises MediaFailed;
 // while playing, Position advances with real time; reaching Duration raises MediaEnded; setting
-// Position raises SeekCompleted. Events come on the Xamarin.Forms main thread. No picture is drawn.
+// Position raises SeekCompleted; taken out of the page and put back, it opens its source again (a new
+// renderer). Events come on the Xamarin.Forms main thread. No picture is drawn.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -113,6 +114,20 @@ namespace Xamarin.CommunityToolkit.UI.Views
             lecture = false;
             depart = TimeSpan.Zero;
             tour++;
+        }
+
+        // Retiré de la page, son lecteur est libéré ; remis, il rouvre sa source
+        bool retire;
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent == null)
+                retire = true;
+            else if (retire)
+            {
+                retire = false;
+                Ouvre(Source);
+            }
         }
 
         async void Ouvre(string source)

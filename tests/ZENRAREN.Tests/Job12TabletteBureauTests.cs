@@ -1,0 +1,128 @@
+// Job 12, les jobs 1 à 11 sur tablette et sur ordinateur (--idiom tablet, --idiom desktop) : la
+// tablette demande le paysage au démarrage ; LoginPageLS, puis MainPageLS et ses vues LS (profil,
+// programmes, séances, recettes) ; la séance dans SeanceViewLS (tablette : lecture, plein écran,
+// fin de séance) ou SeanceViewDesktop (ordinateur : lecture/pause, curseur, fin de séance) ; le
+// badge gagné dans BadgePageLS ; une recette dans RecetteViewLS.
+using System;
+using Xunit;
+
+namespace ZENRAREN.Tests
+{
+    [Collection("Serveur")]
+    public class Job12TabletteBureauTests
+    {
+        readonly Serveur serveur;
+
+        public Job12TabletteBureauTests(Serveur serveur) { this.serveur = serveur; }
+
+        // Un abonné de l'app neuf, connecté sur l'idiome donné, puis les commandes données
+        string Connecte(string idiome, string email, string commandes)
+        {
+            serveur.Compte(email, "secret", "Paysage", "--app", "--subscribed");
+            return serveur.Appareil("type Email " + email + "\ntype Password secret\ntap C'est parti !\n" + commandes, "--idiom", idiome);
+        }
+
+        // Le dernier écran imprimé après la n-ième fois que la commande a été passée (une page qui
+        // s'en va est imprimée avant celle qui la remplace)
+        static string Apres(string sortie, string commande, int fois = 1)
+        {
+            int i = -1;
+            for (int n = 0; n < fois; n++)
+                i = sortie.IndexOf("\n> " + commande + "\n", i + 1, StringComparison.Ordinal);
+            Assert.True(i >= 0, "pas de « " + commande + " » (" + fois + ") dans :\n" + sortie);
+            int fin = sortie.IndexOf("\n> ", i + 1, StringComparison.Ordinal);
+            var ecrans = Serveur.Ecrans(fin < 0 ? sortie.Substring(i + 1) : sortie.Substring(i + 1, fin - i - 1));
+            Assert.True(ecrans.Count > 0, sortie);
+            return ecrans[ecrans.Count - 1];
+        }
+
+        [Fact]
+        public void Sur_tablette_le_paysage_la_connexion_les_onglets_le_programme_la_seance_en_plein_ecran_et_la_recette()
+        {
+            var sortie = Connecte("tablet", "j12-tablette@zen.fr",
+                "tap tab_programmes.png\nwait 500\ntap Remise en forme express\ntap Commencer ce programme\ntap Porridge aux fruits rouges\n"
+                + "tap tab_seances.png\nwait 500\ntap HIIT\ntap Niveau 1\ntap cast_lecture_icone.png\nwait 1000\n"
+                + "tap 3points.png\ntap exit-fullscreen.png\nback\ntap Séance terminée\nback\n"
+                + "tap tab_recettes.png\nwait 500\ntap tab_profil.png\n");
+
+            var ecrans = Serveur.Ecrans(sortie);
+            Assert.True(sortie.IndexOf("[device] rotate to landscape") < sortie.IndexOf("== InitialisationPage =="), sortie);
+            Assert.StartsWith("== LoginPageLS ==", ecrans[1]);
+            var profil = Apres(sortie, "tap C'est parti !");
+            Assert.StartsWith("== MainPageLS ==", profil);
+            Assert.Contains("label: Profil\n", profil);
+            Assert.Contains("label: Paysage\n", profil);
+
+            Assert.Contains("label: Tous nos programmes\n", Apres(sortie, "wait 500"));
+            Assert.Contains("label: Durée : 7 jours\n", Apres(sortie, "tap Remise en forme express"));
+            var jour = Apres(sortie, "tap Commencer ce programme");
+            Assert.Contains("label: Jour 1\n", jour);
+            Assert.Contains("button: HIIT express #1 avec Julie M. (1 min)\n", jour);
+            var recette = Apres(sortie, "tap Porridge aux fruits rouges");
+            Assert.Contains("image #ImageRecette: https://www.vitalis.example/app/gestion/assets/uploads/images/resized/porridge-fruits-rouges.jpg\n", recette);
+            Assert.Contains("label: Etape 3\nlabel: Servir avec les fruits rouges et un filet de miel.\n", recette);
+
+            Assert.Contains("label: HIIT\nlabel: 2 séances\n", Apres(sortie, "wait 500", 2));
+            Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Apres(sortie, "tap HIIT"));
+            Assert.Contains("label: Durée : 1 min\n", Apres(sortie, "tap Niveau 1"));
+            Assert.Contains("video #Video: " + serveur.Url + "/videos/1/1080.mp4 (", Apres(sortie, "wait 1000"));
+            // Le plein écran : la page vidéo, puis le retour à la séance, le chargement refermé
+            Assert.StartsWith("== VideoPage ==\nvideo #VideoFS: " + serveur.Url + "/videos/1/1080.mp4 (", Apres(sortie, "tap exit-fullscreen.png"));
+            var retour = Apres(sortie, "back");
+            Assert.StartsWith("== MainPageLS ==", retour);
+            Assert.Contains("label: Séance terminée\n", retour);
+            var badge = Apres(sortie, "tap Séance terminée");
+            Assert.StartsWith("== BadgePageLS ==", badge);
+            Assert.Contains("label #Titre: PREMIER PAS\n", badge);
+            Assert.StartsWith("== MainPageLS ==", Apres(sortie, "back", 2));
+
+            Assert.Contains("label: Plats\nlabel: 5 recettes\n", Apres(sortie, "wait 500", 3));
+            profil = Apres(sortie, "tap tab_profil.png");
+            Assert.Contains("label: 120\nlabel: calories\nlabel: 1\nlabel: séances\n", profil);
+            Assert.Contains("label: Remise en forme express\n", profil);
+            Assert.Contains("image: ZENRAREN.Images.Succes.premier_pas.png\n", profil);
+        }
+
+        [Fact]
+        public void Sur_ordinateur_la_connexion_les_onglets_la_seance_et_ses_commandes_et_la_recette()
+        {
+            var sortie = Connecte("desktop", "j12-bureau@zen.fr",
+                "tap tab_programmes.png\nwait 500\ntap tab_seances.png\nwait 500\ntap HIIT\ntap Niveau 1\ntap ▶\n"
+                + "tap PlayPauseButton\ntap PlayPauseButton\ntap Séance terminée\nback\ntap ‹\n"
+                + "tap tab_recettes.png\nwait 500\ntap Plats\ntap Salade de lentilles\ntap tab_profil.png\n");
+
+            var ecrans = Serveur.Ecrans(sortie);
+            Assert.Contains("Démarrage de l'application en mode paysage Desktop", sortie);
+            Assert.DoesNotContain("[device] rotate", sortie);
+            Assert.DoesNotContain("[device] keep screen on", sortie);
+            Assert.StartsWith("== LoginPageLS ==", ecrans[1]);
+            var profil = Apres(sortie, "tap C'est parti !");
+            Assert.StartsWith("== MainPageLS ==", profil);
+            Assert.DoesNotContain("logo-small.png", profil);
+
+            Assert.Contains("label: Objectif minceur\nlabel: 10 jours\n", Apres(sortie, "wait 500"));
+            Assert.Contains("label: HIIT\nlabel: 2 séances\n", Apres(sortie, "wait 500", 2));
+            Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Apres(sortie, "tap HIIT"));
+            Assert.Contains("label: ▶\n", Apres(sortie, "tap Niveau 1"));
+            var lecture = Apres(sortie, "tap ▶");
+            Assert.Contains("video #Video: " + serveur.Url + "/videos/1/1080.mp4 (", lecture);
+            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_pause_icone.png\n", lecture);
+            Assert.Matches("slider #Curseur: 0[.,]\\d+ \\(0-1\\)\nlabel #TempsCurseur: \\d\\d:\\d\\d / 01:30\n", lecture);
+            Assert.Contains("label: Séance terminée\n", lecture);
+            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_lecture_icone.png\n", Apres(sortie, "tap PlayPauseButton"));
+            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_pause_icone.png\n", Apres(sortie, "tap PlayPauseButton", 2));
+            var badge = Apres(sortie, "tap Séance terminée");
+            Assert.StartsWith("== BadgePageLS ==", badge);
+            Assert.Contains("label #Titre: PREMIER PAS\n", badge);
+            Assert.DoesNotContain("label: Séance terminée\n", Apres(sortie, "back"));
+            Assert.Contains("label: 120 Kcal.\nimage: ZENRAREN.Images.Icones.termine.png\n", Apres(sortie, "tap ‹"));
+
+            Assert.Contains("label: Plats\nlabel: 5 recettes\n", Apres(sortie, "wait 500", 3));
+            Assert.Contains("label: Salade de lentilles\nlabel: 240 Kcal.\nlabel: 2 pers.\nlabel: 10 min.\n", Apres(sortie, "tap Plats"));
+            var recette = Apres(sortie, "tap Salade de lentilles");
+            Assert.Contains("label: Personnes : 2 pers.\n", recette);
+            Assert.Contains("label: Calories\nlabel: 240 kcal\n", recette);
+            Assert.Contains("label: 120\nlabel: calories\nlabel: 1\nlabel: séances\n", Apres(sortie, "tap tab_profil.png"));
+        }
+    }
+}
