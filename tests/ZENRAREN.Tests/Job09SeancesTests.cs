@@ -130,6 +130,7 @@ namespace ZENRAREN.Tests
             Assert.StartsWith("== MainPage ==", Serveur.Ecrans(retour).Last());
             Assert.Contains("label: HIIT express #1\n", Serveur.Ecrans(retour).Last());
             Assert.Contains("video #Video: ", Apres(sortie, "tap cast_lecture_icone.png", 2));
+            Assert.DoesNotContain("activity #SpinningIndicator", Apres(sortie, "tap cast_lecture_icone.png", 2));
 
             // Le cast : le récepteur choisi, puis la page qui le pilote
             Assert.Contains("sheet: Caster la vidéo vers\n    [Salon] [Annuler]", Apres(sortie, "tap cast.png"));
@@ -202,7 +203,7 @@ namespace ZENRAREN.Tests
             // Cardio boxe, la 5e de sa catégorie : "Spécialiste" seul, les autres déjà gagnés
             var fin = Suite(sortie, "tap Séance terminée", 2);
             Assert.Contains("label #Titre: SPÉCIALISTE\n", Serveur.Ecrans(fin).Last());
-            Assert.Equal(1, Regex.Matches(fin, "Badge débloqué").Count);
+            Assert.Single(Regex.Matches(fin, "Badge débloqué"));
             Assert.Contains("Badge Brûleur déjà acquis", fin);
             // La même séance ouverte à nouveau et terminée (3e de la semaine) : aucun badge
             fin = Suite(sortie, "tap Séance terminée", 3);
@@ -213,7 +214,7 @@ namespace ZENRAREN.Tests
             var profil = Apres(sortie, "tap tab_profil.png");
             Assert.Contains(Mois(1000 + 120 + 140 + 140, 12), profil);
             foreach (var image in new[] { "premier_pas", "semaine_3", "heures_1", "calories_1000", "mois_10", "curieux", "categorie_5" })
-                Assert.Equal(1, Regex.Matches(profil, "image: ZENRAREN.Images.Succes." + image + ".png\n").Count);
+                Assert.Single(Regex.Matches(profil, "image: ZENRAREN.Images.Succes." + image + ".png\n"));
             Assert.Equal(",1,9,4,7,11,2,13", Preferences(donnees)[uid + "_Badges"]);
         }
 
@@ -253,7 +254,8 @@ namespace ZENRAREN.Tests
                 + "tap Niveau 1 - #1\ntap favori.png\nanswer Non\ntap chevron-gauche.png\n"
                 + "tap Niveau 1 - #1\ntap favori.png\nanswer Oui\ntap favori.png\nanswer Oui\ntap chevron-gauche.png\n"
                 + "tap Niveau 2 - #2\ntap favori.png\nanswer Oui\n" + Termine + "tap Titre\ntap 3points.png\ntap cast.png\nanswer OK\n"
-                + "tap chevron-gauche.png\ntap Niveau 2 - #2\ntap favori.png\nanswer Oui\ntap chevron-gauche.png\n");
+                + "tap chevron-gauche.png\ntap chevron-gauche.png\ntap HIIT\ntap Niveau 1 - #1\n" + Termine + "tap chevron-gauche.png\n"
+                + "tap Niveau 2 - #2\ntap favori.png\nanswer Oui\ntap chevron-gauche.png\n");
 
             // Non : rien ne change ; ajouté puis retiré, une séance jamais vue n'a aucune marque
             Assert.DoesNotContain("favori.png", Rangee(Apres(sortie, "tap chevron-gauche.png"), "Niveau 1 - #1"));
@@ -268,11 +270,13 @@ namespace ZENRAREN.Tests
             Assert.Contains("alert: Information\n    Aucun appareil compatible Chromecast n'a été trouvé sur votre réseau Wifi.", cast);
             Assert.Contains("video #Video: ", Apres(sortie, "answer OK"));
 
-            // Une favorite terminée n'est marquée que favorite ; retirée des favoris, elle est vue
+            // Une favorite terminée n'est marquée que favorite ; une autre terminée (la liste rouverte,
+            // la favorite en dernier) est vue ; la favorite retirée des favoris est vue
             liste = Apres(sortie, "tap chevron-gauche.png", 3);
             Assert.Contains("favori.png", Rangee(liste, "Niveau 2 - #2"));
             Assert.DoesNotContain("termine.png", Rangee(liste, "Niveau 2 - #2"));
-            liste = Apres(sortie, "tap chevron-gauche.png", 4);
+            Assert.Contains("termine.png", Rangee(Apres(sortie, "tap chevron-gauche.png", 5), "Niveau 1 - #1"));
+            liste = Apres(sortie, "tap chevron-gauche.png", 6);
             Assert.DoesNotContain("favori.png", Rangee(liste, "Niveau 2 - #2"));
             Assert.Contains("termine.png", Rangee(liste, "Niveau 2 - #2"));
         }
