@@ -14,22 +14,19 @@ namespace ZENRAREN.Tests
 
         public Job02a04ConnexionTests(Serveur serveur) { this.serveur = serveur; }
 
-        static string Connexion(string email, string motDePasse) =>
-            $"type Email {email}\ntype Password {motDePasse}\ntap C'est parti !\n";
-
         [Fact]
         public void Club_et_abonne_arrivent_au_premier_onglet_et_Se_souvenir_remplit_le_formulaire_au_demarrage_suivant()
         {
             serveur.Compte("j02-club@zen.fr", "secret", "JEAN CLUB", "--club");
             serveur.Compte("j02-app@zen.fr", "secret", "Appli", "--app", "--subscribed");
 
-            var ecrans = Serveur.Ecrans(serveur.Appareil(Connexion("j02-club@zen.fr", "secret")));
+            var ecrans = Serveur.Ecrans(serveur.Appareil(Serveur.Connexion("j02-club@zen.fr", "secret")));
             Assert.StartsWith("== MainPage ==", ecrans.Last());
             Assert.Contains("label: Jean Club", ecrans.Last());
             Assert.Contains("Mes badges", ecrans.Last());
 
             var donnees = serveur.NouveauDossier();
-            ecrans = Serveur.Ecrans(serveur.Appareil("check checkbox\n" + Connexion("j02-app@zen.fr", "secret"), "--data", donnees));
+            ecrans = Serveur.Ecrans(serveur.Appareil("check checkbox\n" + Serveur.Connexion("j02-app@zen.fr", "secret"), "--data", donnees));
             Assert.StartsWith("== MainPage ==", ecrans.Last());
             Assert.Contains("label: Appli", ecrans.Last());
 
@@ -56,10 +53,10 @@ namespace ZENRAREN.Tests
                 + "type Email pas-un-email\ntap C'est parti !\nanswer Fermer\n"
                 + "type Email j02e-club@zen.fr\ntap C'est parti !\nanswer Fermer\n"
                 + "type Password faux\ntap C'est parti !\nanswer Fermer\n"
-                + Connexion("j02e-inconnu@zen.fr", "secret") + "answer Fermer\n"
-                + Connexion("j02e-invite@zen.fr", "secret") + "answer Fermer\n"
-                + Connexion("j02e-app@zen.fr", "faux") + "answer Fermer\n"
-                + Connexion("j02e-nonabo@zen.fr", "secret") + "answer OK\n");
+                + Serveur.Connexion("j02e-inconnu@zen.fr", "secret") + "answer Fermer\n"
+                + Serveur.Connexion("j02e-invite@zen.fr", "secret") + "answer Fermer\n"
+                + Serveur.Connexion("j02e-app@zen.fr", "faux") + "answer Fermer\n"
+                + Serveur.Connexion("j02e-nonabo@zen.fr", "secret") + "answer OK\n");
 
             var essais = Regex.Split(sortie, "^> tap C'est parti !$", RegexOptions.Multiline).Skip(1).ToList();
             var messages = new[] {

@@ -33,19 +33,8 @@ namespace ZENRAREN.Tests
             return serveur.NouveauDossier();
         }
 
-        // L'abonné connecté sur le téléphone de ce dossier, puis les commandes
-        string Connecte(string email, string donnees, string commandes) =>
-            serveur.Appareil("type Email " + email + "\ntype Password secret\ntap C'est parti !\n" + commandes, "--data", donnees);
-
-        // L'écran imprimé après la n-ième fois que la commande a été passée
-        static string Apres(string sortie, string commande, int fois = 1)
-        {
-            int i = -1;
-            for (int n = 0; n < fois; n++)
-                i = sortie.IndexOf("\n> " + commande + "\n", i + 1, StringComparison.Ordinal);
-            Assert.True(i >= 0, "pas de « " + commande + " » (" + fois + ") dans :\n" + sortie);
-            return Serveur.Ecrans(sortie.Substring(i + 1)).First();
-        }
+        // Le premier écran imprimé après la n-ième fois que la commande a été passée
+        static string Apres(string sortie, string commande, int fois = 1) => Serveur.Ecrans(Serveur.Suite(sortie, commande, fois))[0];
 
         static Dictionary<string, string> Preferences(string donnees) =>
             JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(donnees, "preferences.json")));
@@ -78,7 +67,7 @@ namespace ZENRAREN.Tests
         public void Job7_la_liste_demarrer_le_jour_et_ses_voisins_seance_et_recette_continuer_et_Non_ne_change_rien()
         {
             var donnees = Abonne("j07-prog@zen.fr");
-            var sortie = Connecte("j07-prog@zen.fr", donnees, Demarre
+            var sortie = serveur.Connecte("j07-prog@zen.fr", donnees, Demarre
                 + "tap >\ntap < #2\ntap Poulet rôti et quinoa\n"
                 + "tap tab_programmes.png\ntap Remise en forme express\ntap Continuer\nwait 1001\ntap HIIT express\n"
                 + "tap tab_programmes.png\ntap Objectif minceur\ntap Commencer\nanswer Non\ntap tab_profil.png\n");
@@ -124,7 +113,7 @@ namespace ZENRAREN.Tests
         [Fact]
         public void Job8_la_liste_de_courses_de_3_jours_part_par_le_serveur()
         {
-            var sortie = Connecte("j08-courses@zen.fr", Abonne("j08-courses@zen.fr"),
+            var sortie = serveur.Connecte("j08-courses@zen.fr", Abonne("j08-courses@zen.fr"),
                 Demarre + "back\ntap Liste de courses\ntap Pour 3 jours\ntap Envoyer\nanswer Fermer\n");
 
             Assert.Contains("entry: j08-courses@zen.fr\n", Apres(sortie, "tap Liste de courses"));
@@ -141,9 +130,9 @@ namespace ZENRAREN.Tests
         public void Job11_le_dernier_jour_Continuer_termine_le_programme_montre_le_badge_puis_le_jour()
         {
             var donnees = Abonne("j11-fin@zen.fr");
-            Connecte("j11-fin@zen.fr", donnees, Demarre);
+            serveur.Connecte("j11-fin@zen.fr", donnees, Demarre);
             Recule(donnees, 6);
-            var sortie = Connecte("j11-fin@zen.fr", donnees,
+            var sortie = serveur.Connecte("j11-fin@zen.fr", donnees,
                 "tap tab_programmes.png\ntap Remise en forme express\ntap Continuer\nback\nwait 1000\ntap tab_profil.png\n");
 
             Assert.Contains("label: 100%\nlabel: 0 jour\n", Apres(sortie, "tap tab_programmes.png"));
@@ -162,14 +151,14 @@ namespace ZENRAREN.Tests
         public void La_progression_compte_le_jour_de_depart_et_un_programme_fini_laisse_la_place_sans_question()
         {
             var donnees = Abonne("j07-progression@zen.fr");
-            Connecte("j07-progression@zen.fr", donnees, Demarre);
+            serveur.Connecte("j07-progression@zen.fr", donnees, Demarre);
             Recule(donnees, 3);                                                                         // jour 4 sur 7
-            var sortie = Connecte("j07-progression@zen.fr", donnees, "tap tab_programmes.png\ntap Remise en forme express\n");
+            var sortie = serveur.Connecte("j07-progression@zen.fr", donnees, "tap tab_programmes.png\ntap Remise en forme express\n");
             Assert.Contains("label: 57%\nlabel: 3 jours\n", Apres(sortie, "tap tab_programmes.png"));
             Assert.Contains("label: 57%\nlabel: 3 jours\nlabel: Continuer\n", Apres(sortie, "tap Remise en forme express"));
 
             Recule(donnees, 5);                                                                         // fini depuis deux jours
-            sortie = Connecte("j07-progression@zen.fr", donnees,
+            sortie = serveur.Connecte("j07-progression@zen.fr", donnees,
                 "tap tab_programmes.png\ntap Remise en forme express\ntap Commencer\nwait 1000\n");
             var liste = Apres(sortie, "tap tab_programmes.png");
             Assert.DoesNotContain("En cours", liste);
@@ -186,7 +175,7 @@ namespace ZENRAREN.Tests
         {
             var donnees = Abonne("j08-regles@zen.fr");
             // L'entrée de l'adresse n'a ni nom ni indication : on la vise par le texte qu'elle montre
-            var sortie = Connecte("j08-regles@zen.fr", donnees, Demarre + "back\ntap Liste de courses\n"
+            var sortie = serveur.Connecte("j08-regles@zen.fr", donnees, Demarre + "back\ntap Liste de courses\n"
                 + "type j08-regles@zen.fr pas-une-adresse\ntap Envoyer\nanswer Fermer\ntype pas-une-adresse\ntap Envoyer\nanswer Fermer\n");
             Assert.Contains("alert: Problème !\n    L'email renseigné n'est pas valide.\n", Apres(sortie, "tap Envoyer"));
             Assert.Contains("alert: Problème !\n    Aucun adresse mail n'a été renseignée.\n", Apres(sortie, "tap Envoyer", 2));
@@ -194,7 +183,7 @@ namespace ZENRAREN.Tests
             Assert.Empty(Mails("pas-une-adresse"));
 
             Recule(donnees, 5);                                                                         // jour 6 sur 7
-            Connecte("j08-regles@zen.fr", donnees, "tap tab_programmes.png\ntap Remise en forme express\n"
+            serveur.Connecte("j08-regles@zen.fr", donnees, "tap tab_programmes.png\ntap Remise en forme express\n"
                 + "tap Liste de courses\ntap Pour 7 jours\ntap Envoyer\nanswer Fermer\ntap Liste de courses\ntap Envoyer\nanswer Fermer\n");
             var mails = Mails("j08-regles@zen.fr");
             Assert.Equal(2, mails.Count);
@@ -221,9 +210,9 @@ namespace ZENRAREN.Tests
         public void Un_programme_termine_ne_compte_qu_une_fois_et_un_badge_acquis_ne_revient_pas()
         {
             var donnees = Abonne("j11-regles@zen.fr");
-            Connecte("j11-regles@zen.fr", donnees, Demarre);
+            serveur.Connecte("j11-regles@zen.fr", donnees, Demarre);
             Recule(donnees, 6);
-            var sortie = Connecte("j11-regles@zen.fr", donnees, "tap tab_programmes.png\ntap Remise en forme express\ntap Continuer\nback\n"
+            var sortie = serveur.Connecte("j11-regles@zen.fr", donnees, "tap tab_programmes.png\ntap Remise en forme express\ntap Continuer\nback\n"
                 + "tap tab_programmes.png\ntap Remise en forme express\ntap Continuer\nwait 1001\n"
                 + "tap tab_programmes.png\ntap Objectif minceur\ntap Commencer\nanswer Oui\nwait 1000\n");
             Assert.StartsWith("== BadgePage ==", Apres(sortie, "tap Continuer"));
@@ -234,7 +223,7 @@ namespace ZENRAREN.Tests
 
             // Le second programme terminé fait 2 : le badge du premier est déjà acquis, aucun n'est montré
             Recule(donnees, 9);
-            sortie = Connecte("j11-regles@zen.fr", donnees, "tap tab_programmes.png\ntap Objectif minceur\ntap Continuer\nwait 1000\n");
+            sortie = serveur.Connecte("j11-regles@zen.fr", donnees, "tap tab_programmes.png\ntap Objectif minceur\ntap Continuer\nwait 1000\n");
             Assert.Contains("label: 100%\nlabel: 0 jour\nlabel: Continuer\n", Apres(sortie, "tap Objectif minceur"));
             Assert.Contains("Badge Premier programme déjà acquis", sortie);
             Assert.DoesNotContain("== BadgePage ==", sortie);

@@ -20,20 +20,11 @@ namespace ZENRAREN.Tests
         string Connecte(string email, string commandes)
         {
             serveur.Compte(email, "secret", "Gourmand", "--app", "--subscribed");
-            return serveur.Appareil("type Email " + email + "\ntype Password secret\ntap C'est parti !\n" + commandes);
+            return serveur.Appareil(Serveur.Connexion(email) + commandes);
         }
 
-        // L'écran imprimé après la n-ième fois que la commande a été passée
-        static string Apres(string sortie, string commande, int fois = 1)
-        {
-            int i = -1;
-            for (int n = 0; n < fois; n++)
-                i = sortie.IndexOf("\n> " + commande + "\n", i + 1, StringComparison.Ordinal);
-            Assert.True(i >= 0, "pas de « " + commande + " » (" + fois + ") dans :\n" + sortie);
-            var ecrans = Serveur.Ecrans(sortie.Substring(i + 1));
-            Assert.True(ecrans.Count > 0, sortie);
-            return ecrans[0];
-        }
+        // Le premier écran imprimé après la n-ième fois que la commande a été passée
+        static string Apres(string sortie, string commande, int fois = 1) => Serveur.Ecrans(Serveur.Suite(sortie, commande, fois))[0];
 
         // La rangée d'une liste : de son nom jusqu'à la flèche de la rangée suivante ou aux onglets
         static string Rangee(string ecran, string nom) =>

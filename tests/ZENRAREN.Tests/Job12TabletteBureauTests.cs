@@ -19,22 +19,9 @@ namespace ZENRAREN.Tests
         string Connecte(string idiome, string email, string commandes)
         {
             serveur.Compte(email, "secret", "Paysage", "--app", "--subscribed");
-            return serveur.Appareil("type Email " + email + "\ntype Password secret\ntap C'est parti !\n" + commandes, "--idiom", idiome);
+            return serveur.Appareil(Serveur.Connexion(email) + commandes, "--idiom", idiome);
         }
 
-        // Le dernier écran imprimé après la n-ième fois que la commande a été passée (une page qui
-        // s'en va est imprimée avant celle qui la remplace)
-        static string Apres(string sortie, string commande, int fois = 1)
-        {
-            int i = -1;
-            for (int n = 0; n < fois; n++)
-                i = sortie.IndexOf("\n> " + commande + "\n", i + 1, StringComparison.Ordinal);
-            Assert.True(i >= 0, "pas de « " + commande + " » (" + fois + ") dans :\n" + sortie);
-            int fin = sortie.IndexOf("\n> ", i + 1, StringComparison.Ordinal);
-            var ecrans = Serveur.Ecrans(fin < 0 ? sortie.Substring(i + 1) : sortie.Substring(i + 1, fin - i - 1));
-            Assert.True(ecrans.Count > 0, sortie);
-            return ecrans[ecrans.Count - 1];
-        }
 
         [Fact]
         public void Sur_tablette_le_paysage_la_connexion_les_onglets_le_programme_la_seance_en_plein_ecran_et_la_recette()
@@ -48,36 +35,36 @@ namespace ZENRAREN.Tests
             var ecrans = Serveur.Ecrans(sortie);
             Assert.True(sortie.IndexOf("[device] rotate to landscape") < sortie.IndexOf("== InitialisationPage =="), sortie);
             Assert.StartsWith("== LoginPageLS ==", ecrans[1]);
-            var profil = Apres(sortie, "tap C'est parti !");
+            var profil = Serveur.Apres(sortie, "tap C'est parti !");
             Assert.StartsWith("== MainPageLS ==", profil);
             Assert.Contains("label: Profil\n", profil);
             Assert.Contains("label: Paysage\n", profil);
 
-            Assert.Contains("label: Tous nos programmes\n", Apres(sortie, "wait 500"));
-            Assert.Contains("label: Durée : 7 jours\n", Apres(sortie, "tap Remise en forme express"));
-            var jour = Apres(sortie, "tap Commencer ce programme");
+            Assert.Contains("label: Tous nos programmes\n", Serveur.Apres(sortie, "wait 500"));
+            Assert.Contains("label: Durée : 7 jours\n", Serveur.Apres(sortie, "tap Remise en forme express"));
+            var jour = Serveur.Apres(sortie, "tap Commencer ce programme");
             Assert.Contains("label: Jour 1\n", jour);
             Assert.Contains("button: HIIT express #1 avec Julie M. (1 min)\n", jour);
-            var recette = Apres(sortie, "tap Porridge aux fruits rouges");
+            var recette = Serveur.Apres(sortie, "tap Porridge aux fruits rouges");
             Assert.Contains("image #ImageRecette: https://www.vitalis.example/app/gestion/assets/uploads/images/resized/porridge-fruits-rouges.jpg\n", recette);
             Assert.Contains("label: Etape 3\nlabel: Servir avec les fruits rouges et un filet de miel.\n", recette);
 
-            Assert.Contains("label: HIIT\nlabel: 2 séances\n", Apres(sortie, "wait 500", 2));
-            Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Apres(sortie, "tap HIIT"));
-            Assert.Contains("label: Durée : 1 min\n", Apres(sortie, "tap Niveau 1"));
-            Assert.Contains("video #Video: " + serveur.Url + "/videos/1/1080.mp4 (", Apres(sortie, "wait 1000"));
+            Assert.Contains("label: HIIT\nlabel: 2 séances\n", Serveur.Apres(sortie, "wait 500", 2));
+            Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Serveur.Apres(sortie, "tap HIIT"));
+            Assert.Contains("label: Durée : 1 min\n", Serveur.Apres(sortie, "tap Niveau 1"));
+            Assert.Contains("video #Video: " + serveur.Url + "/videos/1/1080.mp4 (", Serveur.Apres(sortie, "wait 1000"));
             // Le plein écran : la page vidéo, puis le retour à la séance, le chargement refermé
-            Assert.StartsWith("== VideoPage ==\nvideo #VideoFS: " + serveur.Url + "/videos/1/1080.mp4 (", Apres(sortie, "tap exit-fullscreen.png"));
-            var retour = Apres(sortie, "back");
+            Assert.StartsWith("== VideoPage ==\nvideo #VideoFS: " + serveur.Url + "/videos/1/1080.mp4 (", Serveur.Apres(sortie, "tap exit-fullscreen.png"));
+            var retour = Serveur.Apres(sortie, "back");
             Assert.StartsWith("== MainPageLS ==", retour);
             Assert.Contains("label: Séance terminée\n", retour);
-            var badge = Apres(sortie, "tap Séance terminée");
+            var badge = Serveur.Apres(sortie, "tap Séance terminée");
             Assert.StartsWith("== BadgePageLS ==", badge);
             Assert.Contains("label #Titre: PREMIER PAS\n", badge);
-            Assert.StartsWith("== MainPageLS ==", Apres(sortie, "back", 2));
+            Assert.StartsWith("== MainPageLS ==", Serveur.Apres(sortie, "back", 2));
 
-            Assert.Contains("label: Plats\nlabel: 5 recettes\n", Apres(sortie, "wait 500", 3));
-            profil = Apres(sortie, "tap tab_profil.png");
+            Assert.Contains("label: Plats\nlabel: 5 recettes\n", Serveur.Apres(sortie, "wait 500", 3));
+            profil = Serveur.Apres(sortie, "tap tab_profil.png");
             Assert.Contains("label: 120\nlabel: calories\nlabel: 1\nlabel: séances\n", profil);
             Assert.Contains("label: Remise en forme express\n", profil);
             Assert.Contains("image: ZENRAREN.Images.Succes.premier_pas.png\n", profil);
@@ -96,33 +83,33 @@ namespace ZENRAREN.Tests
             Assert.DoesNotContain("[device] rotate", sortie);
             Assert.DoesNotContain("[device] keep screen on", sortie);
             Assert.StartsWith("== LoginPageLS ==", ecrans[1]);
-            var profil = Apres(sortie, "tap C'est parti !");
+            var profil = Serveur.Apres(sortie, "tap C'est parti !");
             Assert.StartsWith("== MainPageLS ==", profil);
             Assert.DoesNotContain("logo-small.png", profil);
 
-            Assert.Contains("label: Objectif minceur\nlabel: 10 jours\n", Apres(sortie, "wait 500"));
-            Assert.Contains("label: HIIT\nlabel: 2 séances\n", Apres(sortie, "wait 500", 2));
-            Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Apres(sortie, "tap HIIT"));
-            Assert.Contains("label: ▶\n", Apres(sortie, "tap Niveau 1"));
-            var lecture = Apres(sortie, "tap ▶");
+            Assert.Contains("label: Objectif minceur\nlabel: 10 jours\n", Serveur.Apres(sortie, "wait 500"));
+            Assert.Contains("label: HIIT\nlabel: 2 séances\n", Serveur.Apres(sortie, "wait 500", 2));
+            Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Serveur.Apres(sortie, "tap HIIT"));
+            Assert.Contains("label: ▶\n", Serveur.Apres(sortie, "tap Niveau 1"));
+            var lecture = Serveur.Apres(sortie, "tap ▶");
             Assert.Contains("video #Video: " + serveur.Url + "/videos/1/1080.mp4 (", lecture);
             Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_pause_icone.png\n", lecture);
             Assert.Matches("slider #Curseur: 0[.,]\\d+ \\(0-1\\)\nlabel #TempsCurseur: \\d\\d:\\d\\d / 01:30\n", lecture);
             Assert.Contains("label: Séance terminée\n", lecture);
-            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_lecture_icone.png\n", Apres(sortie, "tap PlayPauseButton"));
-            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_pause_icone.png\n", Apres(sortie, "tap PlayPauseButton", 2));
-            var badge = Apres(sortie, "tap Séance terminée");
+            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_lecture_icone.png\n", Serveur.Apres(sortie, "tap PlayPauseButton"));
+            Assert.Contains("image #PlayPauseButton: ZENRAREN.Images.Icones.Teleco.cast_pause_icone.png\n", Serveur.Apres(sortie, "tap PlayPauseButton", 2));
+            var badge = Serveur.Apres(sortie, "tap Séance terminée");
             Assert.StartsWith("== BadgePageLS ==", badge);
             Assert.Contains("label #Titre: PREMIER PAS\n", badge);
-            Assert.DoesNotContain("label: Séance terminée\n", Apres(sortie, "back"));
-            Assert.Contains("label: 120 Kcal.\nimage: ZENRAREN.Images.Icones.termine.png\n", Apres(sortie, "tap ‹"));
+            Assert.DoesNotContain("label: Séance terminée\n", Serveur.Apres(sortie, "back"));
+            Assert.Contains("label: 120 Kcal.\nimage: ZENRAREN.Images.Icones.termine.png\n", Serveur.Apres(sortie, "tap ‹"));
 
-            Assert.Contains("label: Plats\nlabel: 5 recettes\n", Apres(sortie, "wait 500", 3));
-            Assert.Contains("label: Salade de lentilles\nlabel: 240 Kcal.\nlabel: 2 pers.\nlabel: 10 min.\n", Apres(sortie, "tap Plats"));
-            var recette = Apres(sortie, "tap Salade de lentilles");
+            Assert.Contains("label: Plats\nlabel: 5 recettes\n", Serveur.Apres(sortie, "wait 500", 3));
+            Assert.Contains("label: Salade de lentilles\nlabel: 240 Kcal.\nlabel: 2 pers.\nlabel: 10 min.\n", Serveur.Apres(sortie, "tap Plats"));
+            var recette = Serveur.Apres(sortie, "tap Salade de lentilles");
             Assert.Contains("label: Personnes : 2 pers.\n", recette);
             Assert.Contains("label: Calories\nlabel: 240 kcal\n", recette);
-            Assert.Contains("label: 120\nlabel: calories\nlabel: 1\nlabel: séances\n", Apres(sortie, "tap tab_profil.png"));
+            Assert.Contains("label: 120\nlabel: calories\nlabel: 1\nlabel: séances\n", Serveur.Apres(sortie, "tap tab_profil.png"));
         }
     }
 }

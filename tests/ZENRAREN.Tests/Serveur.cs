@@ -109,6 +109,34 @@ namespace ZENRAREN.Tests
             }
         }
 
+        // Ce que tape l'utilisateur pour se connecter
+        public static string Connexion(string email, string motDePasse = "secret") =>
+            "type Email " + email + "\ntype Password " + motDePasse + "\ntap C'est parti !\n";
+
+        // L'abonné connecté sur le téléphone de ce dossier, puis les commandes
+        public string Connecte(string email, string donnees, string commandes, params string[] options) =>
+            Appareil(Connexion(email) + commandes, new[] { "--data", donnees }.Concat(options).ToArray());
+
+        // Ce qu'a imprimé la n-ième fois que la commande a été passée, jusqu'à la commande suivante
+        public static string Suite(string sortie, string commande, int fois = 1)
+        {
+            int i = -1;
+            for (int n = 0; n < fois; n++)
+                i = sortie.IndexOf("\n> " + commande + "\n", i + 1, StringComparison.Ordinal);
+            Assert.True(i >= 0, "pas de « " + commande + " » (" + fois + ") dans :\n" + sortie);
+            int fin = sortie.IndexOf("\n> ", i + 1, StringComparison.Ordinal);
+            return sortie.Substring(i + 1, (fin < 0 ? sortie.Length : fin) - i - 1);
+        }
+
+        // Le dernier écran imprimé après la commande (une page qui s'en va est imprimée avant celle
+        // qui la remplace)
+        public static string Apres(string sortie, string commande, int fois = 1)
+        {
+            var ecrans = Ecrans(Suite(sortie, commande, fois));
+            Assert.True(ecrans.Count > 0, sortie);
+            return ecrans[ecrans.Count - 1];
+        }
+
         // Les écrans imprimés, dans l'ordre : de "== Page ==" à "== end =="
         public static List<string> Ecrans(string sortie) =>
             Regex.Matches(sortie, @"^== (?!end ==).*?^== end ==$", RegexOptions.Multiline | RegexOptions.Singleline).Select(m => m.Value).ToList();
