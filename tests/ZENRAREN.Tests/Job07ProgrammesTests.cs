@@ -36,21 +36,18 @@ namespace ZENRAREN.Tests
         // Le premier écran imprimé après la n-ième fois que la commande a été passée
         static string Apres(string sortie, string commande, int fois = 1) => Serveur.Ecrans(Serveur.Suite(sortie, commande, fois))[0];
 
-        static Dictionary<string, string> Preferences(string donnees) =>
-            JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(donnees, "preferences.json")));
-
         static string Preference(string donnees, string cle) =>
-            Preferences(donnees).Single(p => p.Key.EndsWith("_" + cle)).Value;
+            Serveur.Preferences(donnees).Single(p => p.Key.EndsWith("_" + cle)).Value;
 
         static DateTime Date(string donnees, string cle) => DateTime.FromBinary(long.Parse(Preference(donnees, cle)));
 
         // Le programme en cours recule de n jours (voir en tête)
         static void Recule(string donnees, int jours)
         {
-            var prefs = Preferences(donnees);
+            var prefs = Serveur.Preferences(donnees);
             foreach (var cle in prefs.Keys.Where(k => k.EndsWith("_ProgrammeDateDemarrage") || k.EndsWith("_ProgrammeDateFin")).ToList())
                 prefs[cle] = DateTime.FromBinary(long.Parse(prefs[cle])).AddDays(-jours).ToBinary().ToString(CultureInfo.InvariantCulture);
-            File.WriteAllText(Path.Combine(donnees, "preferences.json"), JsonSerializer.Serialize(prefs));
+            Serveur.Preferences(donnees, prefs);
         }
 
         // Les mails de la boîte d'envoi du serveur adressés à cet email, dans l'ordre d'envoi

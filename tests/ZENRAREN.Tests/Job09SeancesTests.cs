@@ -37,18 +37,13 @@ namespace ZENRAREN.Tests
         static string Rangee(string ecran, string nom) =>
             Regex.Match(ecran, "^label: " + Regex.Escape(nom) + "$.*?(?=fleche\\.png|TabBar)", RegexOptions.Multiline | RegexOptions.Singleline).Value;
 
-        static string Fichier(string donnees) => Path.Combine(donnees, "preferences.json");
-
-        static Dictionary<string, string> Preferences(string donnees) =>
-            JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Fichier(donnees)));
-
         // Les données de l'abonné uid, écrites comme l'app les garde (les dates en DateTime.ToBinary)
         static void Ecrit(string donnees, string uid, params (string cle, object valeur)[] valeurs)
         {
-            var prefs = File.Exists(Fichier(donnees)) ? Preferences(donnees) : new Dictionary<string, string>();
+            var prefs = Serveur.Preferences(donnees);
             foreach (var (cle, valeur) in valeurs)
                 prefs[uid + "_" + cle] = valeur is DateTime d ? d.ToBinary().ToString(CultureInfo.InvariantCulture) : valeur.ToString();
-            File.WriteAllText(Fichier(donnees), JsonSerializer.Serialize(prefs));
+            Serveur.Preferences(donnees, prefs);
         }
 
         // La semaine comme l'app la compte (lundi, première semaine complète)
@@ -196,7 +191,7 @@ namespace ZENRAREN.Tests
             Assert.Contains(Mois(1000 + 120 + 140 + 140, 12), profil);
             foreach (var image in new[] { "premier_pas", "semaine_3", "heures_1", "calories_1000", "mois_10", "curieux", "categorie_5" })
                 Assert.Single(Regex.Matches(profil, "image: ZENRAREN.Images.Succes." + image + ".png\n"));
-            Assert.Equal(",1,9,4,7,11,2,13", Preferences(donnees)[uid + "_Badges"]);
+            Assert.Equal(",1,9,4,7,11,2,13", Serveur.Preferences(donnees)[uid + "_Badges"]);
         }
 
         [Fact]
@@ -214,7 +209,7 @@ namespace ZENRAREN.Tests
             Assert.Contains("label #Titre: RÉGULIER\n", Serveur.Apres(sortie, "tap Séance terminée"));
             Assert.DoesNotContain("Mois actif", sortie);
             Assert.Contains(Mois(120, 1), Serveur.Apres(sortie, "tap tab_profil.png"));
-            Assert.Equal("3", Preferences(donnees)[uid + "_TotalSeancesSemaine"]);
+            Assert.Equal("3", Serveur.Preferences(donnees)[uid + "_TotalSeancesSemaine"]);
 
             // Une autre semaine avec 4 séances : la suivante repart à 1, sans "Infatigable" ; le mois
             // continue
@@ -222,8 +217,8 @@ namespace ZENRAREN.Tests
             sortie = serveur.Connecte("j09-compteurs@zen.fr", donnees, Hiit + "tap Niveau 2 - #2\n" + Termine + "tap tab_profil.png\n");
             Assert.DoesNotContain("Badge débloqué", sortie);
             Assert.Contains(Mois(280, 2), Serveur.Apres(sortie, "tap tab_profil.png"));
-            Assert.Equal("1", Preferences(donnees)[uid + "_TotalSeancesSemaine"]);
-            Assert.Equal(Semaine(maintenant).ToString(), Preferences(donnees)[uid + "_DerniereSemaineSeance"]);
+            Assert.Equal("1", Serveur.Preferences(donnees)[uid + "_TotalSeancesSemaine"]);
+            Assert.Equal(Semaine(maintenant).ToString(), Serveur.Preferences(donnees)[uid + "_DerniereSemaineSeance"]);
         }
 
         [Fact]

@@ -137,6 +137,15 @@ namespace ZENRAREN.Tests
             return ecrans[ecrans.Count - 1];
         }
 
+        // Les préférences gardées par le téléphone de ce dossier (preferences.json), clé -> valeur
+        public static Dictionary<string, string> Preferences(string donnees) =>
+            File.Exists(Path.Combine(donnees, "preferences.json"))
+            ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(donnees, "preferences.json")))
+            : new Dictionary<string, string>();
+
+        public static void Preferences(string donnees, Dictionary<string, string> prefs) =>
+            File.WriteAllText(Path.Combine(donnees, "preferences.json"), System.Text.Json.JsonSerializer.Serialize(prefs));
+
         // Les écrans imprimés, dans l'ordre : de "== Page ==" à "== end =="
         public static List<string> Ecrans(string sortie) =>
             Regex.Matches(sortie, @"^== (?!end ==).*?^== end ==$", RegexOptions.Multiline | RegexOptions.Singleline).Select(m => m.Value).ToList();
