@@ -86,8 +86,10 @@ namespace ZENRAREN
             InitializeComponent();
             // The cast keeps only the low 32 bits of the tick count as the seed.
             random = new Random((int)DateTime.Now.Ticks);
-            // Setup HttpClient
-            httpClient.Timeout = System.TimeSpan.FromSeconds(connectionTimeout);
+            // Setup HttpClient, once: the static client outlives an App created again in the same
+            // process, and a client that has sent requests refuses a new Timeout
+            if (httpClient.Timeout != System.TimeSpan.FromSeconds(connectionTimeout))
+                httpClient.Timeout = System.TimeSpan.FromSeconds(connectionTimeout);
             // Screen check
             if (Device.Idiom == TargetIdiom.Tablet)
             {
@@ -131,11 +133,14 @@ namespace ZENRAREN
                     lowres = true;
                 }
             }
-            // Headers on the static client apply to every request sent through it.
-            // TryAddWithoutValidation skips header format parsing and returns false instead of
-            // throwing.
-            httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Accept", "application/json");
-            httpClient.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.2; WOW64; rv:19.0) Gecko/20100101 Firefox/19.0");
+            // Headers on the static client apply to every request sent through it, so they are
+            // added once. TryAddWithoutValidation skips header format parsing and returns false
+            // instead of throwing.
+            if (!httpClient.DefaultRequestHeaders.Contains("Accept"))
+            {
+                httpClient.DefaultRequestHeaders.TryAddWithoutValidation("Accept", "application/json");
+                httpClient.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.2; WOW64; rv:19.0) Gecko/20100101 Firefox/19.0");
+            }
             // Navigation
             MainPage = new InitialisationPage();
         }

@@ -76,6 +76,9 @@ namespace ZENRAREN.Views
 					Utils.Print("derniere MAJ locale: " + derniereMajLocale + " derniere MAJ disponible: " + content);
 					AppliqueMiseAjour(derniereMajLocale, content);
 				}
+				else
+					// An error status is shown and retried like a failed connection.
+					response.EnsureSuccessStatusCode();
 			}
 			catch (HttpRequestException)
 			{
@@ -129,6 +132,8 @@ namespace ZENRAREN.Views
 						Utils.SetData("Update", updateVersion, true);
 						init = true;
 					}
+					else
+						responseContenu.EnsureSuccessStatusCode();
 				}
 				catch (HttpRequestException)
 				{
@@ -171,6 +176,8 @@ namespace ZENRAREN.Views
 				await Sleep();
 				var client = App.httpClient;
 				var response = await client.GetAsync("https://content.example/app/json/motivation", HttpCompletionOption.ResponseContentRead);
+				// An error page is no phrase: the stored one is kept.
+				response.EnsureSuccessStatusCode();
 				var content = await response.Content.ReadAsStringAsync();
 				Utils.SetData("PhraseMotivation", content, true);
 				Utils.Print("Phrase de motivation: " + content);

@@ -292,6 +292,7 @@ namespace ZENRAREN.Views
             currentStack.Children[previousView - 1].IsVisible = true;
 
             currentContentView = previousContentView[previousView - 1];
+            previousContentView.RemoveAt(previousView - 1);
             OnContentAppearing(currentContentView);
 
             canRefresh = true;

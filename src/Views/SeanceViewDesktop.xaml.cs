@@ -248,9 +248,9 @@ namespace ZENRAREN.Views
 
                 TempsCurseur.Text = Video.Position.ToString("mm\\:ss") + " / " + dureeTotaleStr;
 
-                // End is caught by exact equality with the duration; this also runs the same steps
-                // as the ended event.
-                if (Video.Position == dureeVideo)
+                // End is caught once the position reaches the duration, or on the tick after the
+                // ended event; this also runs the same steps as the ended event.
+                if (Video.Position >= dureeVideo || !isPlaying)
                 {
                     vm.OnSeanceTerminee();
 

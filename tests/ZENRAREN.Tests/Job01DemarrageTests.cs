@@ -1,7 +1,7 @@
 // Job 1, démarrage (App, InitialisationPage) : vérification de la version, téléchargement du
 // contenu dans le dossier de données de l'app (ou la copie locale quand la version n'a pas changé),
-// phrase de motivation, puis la page de connexion. Sans réseau : l'alerte, et "Réessayer" relance
-// la page.
+// phrase de motivation, puis la page de connexion. Sans réseau, ou sur une erreur du serveur :
+// l'alerte, et "Réessayer" relance la page.
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -41,6 +41,18 @@ namespace ZENRAREN.Tests
             Assert.DoesNotContain("Téléchargement MAJ effectué", sortie);
             Assert.Contains("Fichier local correctement parsé", sortie);
             Assert.StartsWith("== LoginPage ==", ecrans[1]);
+        }
+
+        [Fact]
+        public void Une_erreur_du_serveur_sur_la_version_ou_le_contenu_montre_l_alerte()
+        {
+            var sortie = serveur.Appareil("", "--server", serveur.Panne(500, "/app/json/update"));
+            var ecran = Serveur.Ecrans(sortie).Last();
+            Assert.Contains("alert: Oups!", ecran);
+            Assert.Contains("(erreur code -1)", ecran);
+
+            ecran = Serveur.Ecrans(serveur.Appareil("", "--server", serveur.Panne(500, "/app/json/app_content.json"))).Last();
+            Assert.Contains("(erreur code -3", ecran);
         }
 
         [Fact]

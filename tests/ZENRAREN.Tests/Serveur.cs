@@ -1,7 +1,8 @@
 // Les outils des tests : le serveur stand-in (stubs/Server) lancé sur un port libre de la boucle
 // locale avec un dossier de données neuf, ses comptes ajoutés par sa propre commande, et le
 // téléphone stand-in (stubs/Device) lancé comme processus fils, avec son propre --data, qui reçoit
-// des commandes sur son entrée standard et dont on lit ce qu'il imprime.
+// des commandes sur son entrée standard et dont on lit ce qu'il imprime ; au besoin, devant le
+// serveur, un autre qui répond par une erreur, ou ne répond pas, sur certains chemins.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -26,6 +27,7 @@ namespace ZENRAREN.Tests
         public string Donnees { get; }
         readonly Process processus;
         readonly List<string> dossiers = new List<string>();
+        readonly List<HttpListener> pannes = new List<HttpListener>();
 
         // Les dll construites avec les tests (voir ZENRAREN.Tests.csproj)
         public static string Dll(string projet) =>
@@ -33,11 +35,7 @@ namespace ZENRAREN.Tests
 
         public Serveur()
         {
-            var ecoute = new TcpListener(IPAddress.Loopback, 0);
-            ecoute.Start();
-            int port = ((IPEndPoint)ecoute.LocalEndpoint).Port;
-            ecoute.Stop();
-            Url = "http://127.0.0.1:" + port;
+            Url = "http://127.0.0.1:" + PortLibre();
             Donnees = NouveauDossier();
             processus = Lance(Dll("Server"), "--urls", Url, "--data", Donnees);
             processus.BeginOutputReadLine();
@@ -54,6 +52,56 @@ namespace ZENRAREN.Tests
                     if (processus.HasExited || DateTime.Now > fin)
                         throw new Exception("le serveur stand-in ne répond pas sur " + Url);
                 }
+        }
+
+        static int PortLibre()
+        {
+            var ecoute = new TcpListener(IPAddress.Loopback, 0);
+            ecoute.Start();
+            int port = ((IPEndPoint)ecoute.LocalEndpoint).Port;
+            ecoute.Stop();
+            return port;
+        }
+
+        // Un serveur devant celui-ci, qui répond sur les chemins donnés par le statut donné (0 : la
+        // connexion est coupée sans réponse) et lui passe les autres requêtes ; rend son adresse,
+        // pour --server
+        public string Panne(int statut, params string[] chemins)
+        {
+            string url = "http://127.0.0.1:" + PortLibre();
+            var ecoute = new HttpListener();
+            ecoute.Prefixes.Add(url + "/");
+            ecoute.Start();
+            pannes.Add(ecoute);
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                using (var http = new HttpClient())
+                    while (ecoute.IsListening)
+                    {
+                        var contexte = await ecoute.GetContextAsync();
+                        if (statut == 0 && chemins.Contains(contexte.Request.Url.AbsolutePath))
+                        {
+                            contexte.Response.ContentLength64 = 1;   // annoncé, jamais envoyé
+                            contexte.Response.Abort();
+                            continue;
+                        }
+                        byte[] corps = System.Text.Encoding.UTF8.GetBytes("Erreur interne");
+                        int code = statut;
+                        if (!chemins.Contains(contexte.Request.Url.AbsolutePath))
+                        {
+                            var requete = new HttpRequestMessage(new HttpMethod(contexte.Request.HttpMethod), Url + contexte.Request.Url.PathAndQuery);
+                            if (contexte.Request.HasEntityBody)
+                                requete.Content = new StreamContent(contexte.Request.InputStream);
+                            var reponse = await http.SendAsync(requete);
+                            code = (int)reponse.StatusCode;
+                            corps = await reponse.Content.ReadAsByteArrayAsync();
+                        }
+                        contexte.Response.StatusCode = code;
+                        contexte.Response.OutputStream.Write(corps);
+                        contexte.Response.Close();
+                    }
+            });
+            return url;
         }
 
         public string NouveauDossier()
@@ -84,7 +132,9 @@ namespace ZENRAREN.Tests
         // passe les commandes (une par ligne) puis la fin de l'entrée, et rend ce qu'il a imprimé
         public string Appareil(string commandes, params string[] options)
         {
-            var arguments = new List<string> { "--server", Url };
+            var arguments = new List<string>();
+            if (!options.Contains("--server"))
+                arguments.AddRange(new[] { "--server", Url });
             if (!options.Contains("--data"))
                 arguments.AddRange(new[] { "--data", NouveauDossier() });
             arguments.AddRange(options);
@@ -171,6 +221,8 @@ namespace ZENRAREN.Tests
             if (!processus.HasExited)
                 processus.Kill(true);
             processus.Dispose();
+            foreach (var p in pannes)
+                p.Close();
             foreach (var d in dossiers)
                 try { Directory.Delete(d, true); } catch (IOException) { }
         }
