@@ -268,6 +268,7 @@ namespace ZENRAREN.ViewModels
         {
             int progId2 = progId > 0 ? progId : Utils.GetData("ProgrammeEnCours", 0, false);
             programmeId = progId2;
+            seanceId = 0;
             if (progId2 > 0) {
                 Programme programme = App.data.Programme(progId2);
                 ProgrammeTexte = programme.Nom;

@@ -103,12 +103,12 @@ namespace ZENRAREN.ViewModels {
         public ICommand ErrorReport { get; set; }
 
         /// <summary>
-        /// Runs _LoadContent on a thread-pool thread, so its property notifications are raised from
-        /// that thread.
+        /// Runs _LoadContent on the main thread, so loads never overlap and its property
+        /// notifications are raised from that thread.
         /// </summary>
         public async Task LoadContent() {
 
-            await Task.Run(() => _LoadContent());
+            await Device.InvokeOnMainThreadAsync(() => _LoadContent());
         }
 
         public ProgrammeViewModel(Int32 id, Boolean updateStart){
@@ -126,12 +126,12 @@ namespace ZENRAREN.ViewModels {
             this.TexteFin = dateEnd.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("fr-FR"));
 
             // Always true here, since the field starts at -1. The view therefore opens on today's
-            // day of the programme.
+            // day of the programme, or on its last day once all its days have passed.
             if (this.indexDuJour < 0)
             {
                 // on calcule le jour à montrer (jour actuel du programme)
                 this.joursEcoules = (aujourdhui - dateStart).Days + 1;
-                this.indexDuJour = (Int32)this.joursEcoules -1;
+                this.indexDuJour = Math.Min((Int32)this.joursEcoules -1, nbMaxJours - 1);
             }
 
             // Not awaited. The commands below are assigned while the content may still be loading.
@@ -196,10 +196,10 @@ namespace ZENRAREN.ViewModels {
                     // Integer division drops the remainder, so 150 gives 2.
                     Int32 seanceDuree = seance.Duree / 60;
                     String seanceCoach = (seance.Coach > 0) ? App.data.Coach(seance.Coach).Nom : "";
-                    if (seanceCoach != "") {
+                    if (seanceCoach.Contains(" ")) {
                         // Shortens the second word of the name to its initial, e.g. "First Last"
-                        // becomes "First L.". The name must have at least two space-separated
-                        // words, the second non-empty, or this throws.
+                        // becomes "First L.". A one-word name is kept as it is. The second word
+                        // must be non-empty, or this throws.
                         string[] coachSplit = seanceCoach.Split(' ');
                         coachSplit[1] = coachSplit[1].Substring(0, 1) + ".";
                         seanceCoach = string.Join(" ", coachSplit);

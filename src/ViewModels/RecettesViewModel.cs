@@ -106,9 +106,7 @@ namespace ZENRAREN.ViewModels
         if (App.mainPage != null) await App.mainPage.ShowLoader(false);
       }
 
-      Task.Run(async () => { 
-        await OnTriParRepas();
-      });
+      await OnTriParRepas();
 
       if(App.landscapeMode)
       {
@@ -135,9 +133,7 @@ namespace ZENRAREN.ViewModels
         if (App.mainPage != null) await App.mainPage.ShowLoader(false);
       }
 
-      Task.Run(async () => { 
-        await OnTriThematique();
-      });
+      await OnTriThematique();
 
       if(App.landscapeMode)
       {

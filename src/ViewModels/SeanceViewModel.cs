@@ -148,13 +148,12 @@ namespace ZENRAREN.ViewModels
             string[] arrAccess = new string[nbAccess];
             for (int i = 0; i < nbAccess; i++)
             {
-                // A material id of 0 leaves a null slot, which string.Join writes as an empty
-                // entry.
+                // A material id of 0 leaves a null slot, which is left out of the joined list.
                 if (seance.Materiel[i] != 0)
                 {
-                    // Only the first name keeps its case and the rest are lowercased, so the
+                    // Only the first name found keeps its case and the rest are lowercased, so the
                     // joined list reads as one phrase, for example "Tapis, haltères".
-                    if (i > 0)
+                    if (arrAccess.Any(a => a != null))
                     {
                         arrAccess[i] = App.data.Accessoire(seance.Materiel[i]).Nom.ToLower();
                     }
@@ -164,8 +163,8 @@ namespace ZENRAREN.ViewModels
                     }
                 }
             }
-            Accessoires = string.Join(", ", arrAccess);
-            // The result is empty only when Materiel is empty or holds a single 0.
+            Accessoires = string.Join(", ", arrAccess.Where(a => a != null));
+            // The result is empty only when Materiel is empty or holds only 0s.
             if (Accessoires == "") {
                 Accessoires = "-";
             }
@@ -267,13 +266,15 @@ namespace ZENRAREN.ViewModels
                 catch (Exception)
                 {
                     AfficheCacheVideo(false);
+                    await Application.Current.MainPage.DisplayAlert("Problème !", "Un problème est survenu lors de la demande d'accès à la vidéo.\n\nMerci de réessayer ultérieurement.", "Fermer");
                 }
             }
         }
 
         /// <summary>
         /// Asks the server for this user's stream URLs for the session and fills the stream fields.
-        /// It returns false after showing an alert on any failure except the id parse.
+        /// It returns false after showing an alert on any failure the server answers; a request that
+        /// throws, or the id parse, is shown by OnAfficheVideo.
         /// </summary>
         private async Task<bool> GetVideoStreamsAsync()
         {

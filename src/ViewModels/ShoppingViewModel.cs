@@ -151,7 +151,7 @@ namespace ZENRAREN.ViewModels
                     // Crée la liste de courses
 
                     CreeListeCourses();
-                    // Skips hiding the loader. EnvoieEmail hides it once the server has replied.
+                    // Skips hiding the loader. EnvoieEmail hides it once the post has ended.
                     return;
                 }
                 else
@@ -356,10 +356,15 @@ namespace ZENRAREN.ViewModels
             // The JSON keys are "email" and "message", taken from the ShoppingData property names.
             // StringContent sends it as text/plain UTF-8.
             string jsonData  = JsonConvert.SerializeObject(new ShoppingData() { email = recipient, message = messageText });
-            HttpResponseMessage response = await App.httpClient.PostAsync("https://www.vitalis.example/app/gestion/helpers/app_shoppinglist_mail.php", new StringContent(jsonData));
+            HttpResponseMessage response = null;
+            try
+            {
+                response = await App.httpClient.PostAsync("https://www.vitalis.example/app/gestion/helpers/app_shoppinglist_mail.php", new StringContent(jsonData));
+            }
+            catch (Exception) { }
 
-            // Any non-success status gets the same generic alert.
-            if (response.IsSuccessStatusCode)
+            // Any non-success status, or a post that fails, gets the same generic alert.
+            if (response != null && response.IsSuccessStatusCode)
             {
                 await Application.Current.MainPage.DisplayAlert("Email envoyé !", "La liste de courses a été envoyée avec succès à l'adresse email " + recipient + ".\n\nL'arrivée du message peut parfois prendre plusieurs minutes.\n\nSi tu ne le vois pas, pense également à vérifier que le message n'a pas été placé dans les spams...", "Fermer");
             }

@@ -123,6 +123,15 @@ namespace ZENRAREN.Tests
             Assert.DoesNotContain("Chocolat", mail);                                                    // jour 4
         }
 
+        // L'envoi de la liste ne reçoit aucune réponse : l'app le dit
+        [Fact]
+        public void Sans_reponse_du_serveur_la_liste_de_courses_dit_le_probleme()
+        {
+            var sortie = serveur.Connecte("j08-panne@zen.fr", Abonne("j08-panne@zen.fr"), Demarre + "back\ntap Liste de courses\ntap Envoyer\nanswer Fermer\n",
+                "--server", serveur.Panne(0, "/app/gestion/helpers/app_shoppinglist_mail.php"));
+            Assert.Contains("alert: Problème !\n    Un problème est survenu lors de l'accès à notre serveur.", Apres(sortie, "tap Envoyer"));
+        }
+
         [Fact]
         public void Job11_le_dernier_jour_Continuer_termine_le_programme_montre_le_badge_puis_le_jour()
         {

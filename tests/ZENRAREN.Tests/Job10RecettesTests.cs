@@ -38,7 +38,7 @@ namespace ZENRAREN.Tests
                 + "tap favori.png\nanswer Oui\nback\n"
                 + "tap Poulet rôti et quinoa\ntap favori.png\nanswer Oui\ntap chevron-gauche.png\ntap chevron-gauche.png\n");
 
-            // Les catégories et les thèmes se remplissent hors du fil principal : lus après un temps
+            // Les catégories, puis les thèmes, chacun avec son nombre de recettes
             var repas = Apres(sortie, "wait 500");
             Assert.Contains("label: Plats\nlabel: 5 recettes\n", repas);
             Assert.Contains("label: Petits-déjeuners\nlabel: 3 recettes\n", repas);
