@@ -87,7 +87,7 @@ namespace ZENRAREN.Views
         }
 
         /// <summary>
-        /// Any failure here is swallowed, so the loading overlay stays up and init stays false.
+        /// On any failure the user is told and the page closes.
         /// </summary>
         private async void ConnectToChromecast()
         {
@@ -114,7 +114,7 @@ namespace ZENRAREN.Views
                 // Informations de lecture.
                 mediaStatus = await mediaChannel.GetStatusAsync();
                 dureeVideo = (double)mediaStatus.Media.Duration;
-                DureeVideo.Text = $"Durée: { TimeSpan.FromSeconds(dureeVideo).ToString(@"mm\:ss")}";
+                DureeVideo.Text = $"Durée: { TimeSpan.FromSeconds(dureeVideo).ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss")}";
 
                 // Mise en place du curseur.
                 Curseur.Maximum = dureeVideo > 0 ? dureeVideo : 1;
@@ -124,7 +124,7 @@ namespace ZENRAREN.Views
                 // a second seek. init must stay after this line.
                 Curseur.Value = streamInfo.CurrentTime;
                 timeSpan = TimeSpan.FromSeconds(streamInfo.CurrentTime);
-                TempsCurseur.Text = timeSpan.ToString(@"mm\:ss");
+                TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
                 receiverChannel = castSender.GetChannel<IReceiverChannel>();
 
                 // The first tick fires after one second and reads the status loaded above.
@@ -139,6 +139,10 @@ namespace ZENRAREN.Views
             }
             catch (Exception)
             {
+                await Application.Current.MainPage.DisplayAlert("Problème !",
+                    "Un problème est survenu lors de la connexion au Chromecast.\n\nMerci de réessayer ultérieurement.",
+                    "Fermer");
+                OnBackPage();
             }
         }
 
@@ -180,8 +184,8 @@ namespace ZENRAREN.Views
                     return;
                 }
 
-                // This also raises ValueChanged, which moves the time label and sends a seek to
-                // this position.
+                // This also raises ValueChanged, which moves the time label; outside a drag it sends
+                // no seek.
                 Curseur.Value = mediaStatus.CurrentTime;
             }
             catch (Exception)
@@ -204,8 +208,9 @@ namespace ZENRAREN.Views
             {
             }
 
-            // While a mute toggle is in flight, the icon is left as OnMute set it.
-            if (changeMute)
+            // While a mute toggle is in flight, the icon is left as OnMute set it; without a status
+            // it is left as it is.
+            if (changeMute || receiverStatus == null)
             {
                 return;
             }
@@ -290,8 +295,12 @@ namespace ZENRAREN.Views
                 return;
             }
 
-            // A null level becomes 0. The level is then clamped to 0–1, so 1.005 is sent as 1.
-            castVolume = castVolume ?? 0;
+            // A level not yet read from the receiver sends nothing. The level is clamped to 0–1, so
+            // 1.005 is sent as 1.
+            if (castVolume == null)
+            {
+                return;
+            }
             castVolume = castVolume < 0 ? 0 : castVolume;
             castVolume = castVolume > 1 ? 1 : castVolume;
 
@@ -388,6 +397,7 @@ namespace ZENRAREN.Views
                 {
                     await mediaChannel.PauseAsync();
                     PlayPause.Source = lectureImage;
+                    isPlaying = false;
                 }
                 catch (Exception)
                 {
@@ -399,12 +409,12 @@ namespace ZENRAREN.Views
                 {
                     await mediaChannel.PlayAsync();
                     PlayPause.Source = pauseImage;
+                    isPlaying = true;
                 }
                 catch (Exception)
                 {
                 }
             }
-            isPlaying = !isPlaying;
             canPressButton = true;
         }
 
@@ -427,16 +437,20 @@ namespace ZENRAREN.Views
 
             newValue = args.NewValue;
             timeSpan = TimeSpan.FromSeconds(newValue);
-            TempsCurseur.Text = timeSpan.ToString(@"mm\:ss");
+            TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
 
             // Moves the time label along the track. Example: Width 337, Maximum 600 and value 300
             // give 300 × (300 / 600) = 150.
             newLabelPos = newValue * ((Curseur.Width - 37) / Curseur.Maximum);
             TempsCurseur.TranslationX = newLabelPos;
 
+            // Only the user's drag seeks, each step of it; the poll's moves leave the receiver alone.
+            if (updateCast)
+            {
+                return;
+            }
             try
             {
-                // Every value change seeks, including each step of a drag.
                 await mediaChannel.SeekAsync(newValue);
             }
             catch (Exception)
@@ -461,9 +475,10 @@ namespace ZENRAREN.Views
             // StopAsync is started before the first await, so it still uses the channel that the
             // next line clears.
             StopCast();
-            // With the channels cleared, later poll ticks and control taps return early.
+            // With the channels cleared, control taps return early; the poll stops at its next tick.
             mediaChannel = null;
             receiverChannel = null;
+            videoPolling = false;
             await Application.Current.MainPage.Navigation.PopModalAsync();
         }
 

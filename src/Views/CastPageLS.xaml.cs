@@ -99,7 +99,7 @@ namespace ZENRAREN.Views
 
                 dureeVideo = (double)mediaStatus.Media.Duration;
 
-                DureeVideo.Text = "Durée: " + TimeSpan.FromSeconds(dureeVideo).ToString(@"mm\:ss");
+                DureeVideo.Text = "Durée: " + TimeSpan.FromSeconds(dureeVideo).ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
 
                 // Slider.Maximum must stay above Minimum (0), so a zero or negative duration falls
                 // back to 1.
@@ -111,7 +111,7 @@ namespace ZENRAREN.Views
                 Curseur.Value = streamInfo.CurrentTime;
 
                 timeSpan = TimeSpan.FromSeconds(streamInfo.CurrentTime);
-                TempsCurseur.Text = timeSpan.ToString(@"mm\:ss");
+                TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
 
                 receiverChannel = castSender.GetChannel<IReceiverChannel>();
 
@@ -125,7 +125,11 @@ namespace ZENRAREN.Views
             }
             catch (Exception ex)
             {
-
+                // The user is told and the page closes.
+                await Application.Current.MainPage.DisplayAlert("Problème !",
+                    "Un problème est survenu lors de la connexion au Chromecast.\n\nMerci de réessayer ultérieurement.",
+                    "Fermer");
+                OnBackPage();
             }
         }
         void StartMediaTick()
@@ -263,9 +267,10 @@ namespace ZENRAREN.Views
             if (receiverChannel == null || !init)
                 return;
 
-            // A volume that is still unknown counts as 0. The level is then clamped to 0–1 before
-            // it is sent.
-            castVolume = castVolume == null ? 0f : castVolume;
+            // A volume that is still unknown sends nothing. The level is clamped to 0–1 before it
+            // is sent.
+            if (castVolume == null)
+                return;
             castVolume = castVolume < 0 ? 0 : castVolume;
             castVolume = castVolume > 1 ? 1 : castVolume;
 
@@ -341,6 +346,7 @@ namespace ZENRAREN.Views
                 {
                     await mediaChannel.PauseAsync();
                     PlayPause.Source = lectureImage;
+                    isPlaying = false;
                 }
                 catch (Exception ex) 
                 {
@@ -353,13 +359,13 @@ namespace ZENRAREN.Views
                 {
                     await mediaChannel.PlayAsync();
                     PlayPause.Source = pauseImage;
+                    isPlaying = true;
                 }
                 catch (Exception ex) 
                 {
 
                 }
             }
-            isPlaying = !isPlaying;
             canPressButton = true;
         }
         /// <summary>
@@ -381,12 +387,16 @@ namespace ZENRAREN.Views
             newValue = args.NewValue;
 
             timeSpan = TimeSpan.FromSeconds(newValue);
-            TempsCurseur.Text = timeSpan.ToString(@"mm\:ss");
+            TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
 
             // Maps the playback time to a label offset along the slider, with 37 taken off the
             // width. For example, Width 537, Maximum 100 and value 50 give 50 × (500 / 100) = 250.
             newLabelPos = newValue * ((Curseur.Width-37) / Curseur.Maximum);
             TempsCurseur.TranslationX = newLabelPos;
+
+            // Only the user's drag seeks; the poll's moves of the slider leave the receiver alone.
+            if (updateCast)
+                return;
 
             try
             {
@@ -406,10 +416,11 @@ namespace ZENRAREN.Views
             // StopCast issues StopAsync before its first await, so the stop is already sent when
             // the channels are nulled below.
             StopCast();
-            // With the channels null, the polling and control handlers return early after leaving
-            // the page.
+            // With the channels null, the control handlers return early after leaving the page;
+            // the poll stops at its next tick.
             mediaChannel = null;
             receiverChannel = null;
+            videoPolling = false;
             await Application.Current.MainPage.Navigation.PopModalAsync();
         }
         protected override bool OnBackButtonPressed()

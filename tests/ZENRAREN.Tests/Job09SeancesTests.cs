@@ -113,6 +113,7 @@ namespace ZENRAREN.Tests
             var cast = Serveur.Suite(sortie, "answer Salon");
             Assert.Contains("[device] cast Salon: load " + serveur.Url + "/videos/1/hls.m3u8 (90 s), playing", cast);
             Assert.Contains("[device] cast Salon: seek ", cast);
+            Assert.Single(Regex.Matches(cast, "cast Salon: seek "));   // le relevé de chaque seconde ne relance pas la lecture
             Assert.Contains("label #Titre: HIIT express #1\n", Serveur.Ecrans(cast).Last());
             Assert.Contains("label #DureeVideo: Durée: 01:30\n", Serveur.Ecrans(cast).Last());
             Assert.Contains("[device] cast Salon: pause", Serveur.Suite(sortie, "tap cast_pause_icone.png"));

@@ -4,6 +4,8 @@
 // fin de séance) ou SeanceViewDesktop (ordinateur : lecture/pause, curseur, fin de séance) ; le
 // badge gagné dans BadgePageLS ; une recette dans RecetteViewLS.
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace ZENRAREN.Tests
@@ -15,11 +17,12 @@ namespace ZENRAREN.Tests
 
         public Job12TabletteBureauTests(Serveur serveur) { this.serveur = serveur; }
 
-        // Un abonné de l'app neuf, connecté sur l'idiome donné, puis les commandes données
+        // Un abonné de l'app neuf, connecté sur l'idiome donné (un Chromecast "Salon" sur le réseau),
+        // puis les commandes données
         string Connecte(string idiome, string email, string commandes)
         {
             serveur.Compte(email, "secret", "Paysage", "--app", "--subscribed");
-            return serveur.Appareil(Serveur.Connexion(email) + commandes, "--idiom", idiome);
+            return serveur.Appareil(Serveur.Connexion(email) + commandes, "--idiom", idiome, "--cast", "Salon");
         }
 
 
@@ -29,7 +32,7 @@ namespace ZENRAREN.Tests
             var sortie = Connecte("tablet", "j12-tablette@zen.fr",
                 "tap tab_programmes.png\nwait 500\ntap Remise en forme express\ntap Commencer ce programme\ntap Porridge aux fruits rouges\n"
                 + "tap tab_seances.png\nwait 500\ntap HIIT\ntap Niveau 1\ntap cast_lecture_icone.png\nwait 1000\n"
-                + "tap 3points.png\ntap exit-fullscreen.png\nback\ntap Séance terminée\nback\n"
+                + "tap 3points.png\ntap cast.png\nanswer Salon\nback\ntap 3points.png\ntap exit-fullscreen.png\nback\ntap Séance terminée\nback\n"
                 + "tap tab_recettes.png\nwait 500\ntap tab_profil.png\n");
 
             var ecrans = Serveur.Ecrans(sortie);
@@ -53,15 +56,20 @@ namespace ZENRAREN.Tests
             Assert.Contains("label: Niveau 1 - Séance #1 avec Julie Martin\n", Serveur.Apres(sortie, "tap HIIT"));
             Assert.Contains("label: Durée : 1 min\n", Serveur.Apres(sortie, "tap Niveau 1"));
             Assert.Contains("video #Video: " + serveur.Url + "/videos/1/1080.mp4 (", Serveur.Apres(sortie, "wait 1000"));
+            // Le cast : la page qui pilote le récepteur, que le relevé de chaque seconde ne fait pas sauter
+            var cast = Serveur.Suite(sortie, "answer Salon");
+            Assert.StartsWith("== CastPageLS ==", Serveur.Ecrans(cast).Last());
+            Assert.Contains("[device] cast Salon: volume 1", cast);   // relevé au moins une fois
+            Assert.Single(Regex.Matches(cast, "cast Salon: seek "));
             // Le plein écran : la page vidéo, puis le retour à la séance, le chargement refermé
             Assert.StartsWith("== VideoPage ==\nvideo #VideoFS: " + serveur.Url + "/videos/1/1080.mp4 (", Serveur.Apres(sortie, "tap exit-fullscreen.png"));
-            var retour = Serveur.Apres(sortie, "back");
+            var retour = Serveur.Apres(sortie, "back", 2);
             Assert.StartsWith("== MainPageLS ==", retour);
             Assert.Contains("label: Séance terminée\n", retour);
             var badge = Serveur.Apres(sortie, "tap Séance terminée");
             Assert.StartsWith("== BadgePageLS ==", badge);
             Assert.Contains("label #Titre: PREMIER PAS\n", badge);
-            Assert.StartsWith("== MainPageLS ==", Serveur.Apres(sortie, "back", 2));
+            Assert.StartsWith("== MainPageLS ==", Serveur.Apres(sortie, "back", 3));
 
             Assert.Contains("label: Plats\nlabel: 5 recettes\n", Serveur.Apres(sortie, "wait 500", 3));
             profil = Serveur.Apres(sortie, "tap tab_profil.png");
