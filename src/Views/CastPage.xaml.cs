@@ -29,6 +29,8 @@ namespace ZENRAREN.Views
         private bool videoPolling = true;
         private bool isPlaying;
         private double dureeVideo;
+        // Les temps affichés, avec les heures pour une vidéo d'une heure ou plus
+        private string formatTemps => dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss";
         private TimeSpan timeSpan;
         private float? castVolume;
         private bool? isMuted = false;
@@ -114,7 +116,7 @@ namespace ZENRAREN.Views
                 // Informations de lecture.
                 mediaStatus = await mediaChannel.GetStatusAsync();
                 dureeVideo = (double)mediaStatus.Media.Duration;
-                DureeVideo.Text = $"Durée: { TimeSpan.FromSeconds(dureeVideo).ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss")}";
+                DureeVideo.Text = $"Durée: { TimeSpan.FromSeconds(dureeVideo).ToString(formatTemps)}";
 
                 // Mise en place du curseur.
                 Curseur.Maximum = dureeVideo > 0 ? dureeVideo : 1;
@@ -124,7 +126,7 @@ namespace ZENRAREN.Views
                 // a second seek. init must stay after this line.
                 Curseur.Value = streamInfo.CurrentTime;
                 timeSpan = TimeSpan.FromSeconds(streamInfo.CurrentTime);
-                TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
+                TempsCurseur.Text = timeSpan.ToString(formatTemps);
                 receiverChannel = castSender.GetChannel<IReceiverChannel>();
 
                 // The first tick fires after one second and reads the status loaded above.
@@ -437,7 +439,7 @@ namespace ZENRAREN.Views
 
             newValue = args.NewValue;
             timeSpan = TimeSpan.FromSeconds(newValue);
-            TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
+            TempsCurseur.Text = timeSpan.ToString(formatTemps);
 
             // Moves the time label along the track. Example: Width 337, Maximum 600 and value 300
             // give 300 × (300 / 600) = 150.

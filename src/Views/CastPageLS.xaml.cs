@@ -25,6 +25,8 @@ namespace ZENRAREN.Views
         bool isPlaying;
 
         double dureeVideo;
+        // Les temps affichés, avec les heures pour une vidéo d'une heure ou plus
+        string formatTemps => dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss";
         TimeSpan timeSpan;
         bool? isMuted = false;
         float? castVolume;
@@ -99,7 +101,7 @@ namespace ZENRAREN.Views
 
                 dureeVideo = (double)mediaStatus.Media.Duration;
 
-                DureeVideo.Text = "Durée: " + TimeSpan.FromSeconds(dureeVideo).ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
+                DureeVideo.Text = "Durée: " + TimeSpan.FromSeconds(dureeVideo).ToString(formatTemps);
 
                 // Slider.Maximum must stay above Minimum (0), so a zero or negative duration falls
                 // back to 1.
@@ -111,7 +113,7 @@ namespace ZENRAREN.Views
                 Curseur.Value = streamInfo.CurrentTime;
 
                 timeSpan = TimeSpan.FromSeconds(streamInfo.CurrentTime);
-                TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
+                TempsCurseur.Text = timeSpan.ToString(formatTemps);
 
                 receiverChannel = castSender.GetChannel<IReceiverChannel>();
 
@@ -387,7 +389,7 @@ namespace ZENRAREN.Views
             newValue = args.NewValue;
 
             timeSpan = TimeSpan.FromSeconds(newValue);
-            TempsCurseur.Text = timeSpan.ToString(dureeVideo < 3600 ? @"mm\:ss" : @"h\:mm\:ss");
+            TempsCurseur.Text = timeSpan.ToString(formatTemps);
 
             // Maps the playback time to a label offset along the slider, with 37 taken off the
             // width. For example, Width 537, Maximum 100 and value 50 give 50 × (500 / 100) = 250.

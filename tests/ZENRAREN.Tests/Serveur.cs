@@ -79,7 +79,8 @@ namespace ZENRAREN.Tests
                     while (ecoute.IsListening)
                     {
                         var contexte = await ecoute.GetContextAsync();
-                        if (statut == 0 && chemins.Contains(contexte.Request.Url.AbsolutePath))
+                        bool enPanne = chemins.Contains(contexte.Request.Url.AbsolutePath);
+                        if (enPanne && statut == 0)
                         {
                             contexte.Response.ContentLength64 = 1;   // annoncé, jamais envoyé
                             contexte.Response.Abort();
@@ -87,7 +88,7 @@ namespace ZENRAREN.Tests
                         }
                         byte[] corps = System.Text.Encoding.UTF8.GetBytes("Erreur interne");
                         int code = statut;
-                        if (!chemins.Contains(contexte.Request.Url.AbsolutePath))
+                        if (!enPanne)
                         {
                             var requete = new HttpRequestMessage(new HttpMethod(contexte.Request.HttpMethod), Url + contexte.Request.Url.PathAndQuery);
                             if (contexte.Request.HasEntityBody)
