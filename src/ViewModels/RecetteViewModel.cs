@@ -72,7 +72,7 @@ namespace ZENRAREN.ViewModels
       recette = App.data.Recette(id);
 
       Titre = recette.Nom;
-      Image = (ImageSource)recette.ImagePath;
+      Image = recette.ImagePath;
 
       recetteIdStr = id.ToString();
       // Favourite ids are kept as one comma-separated string under "FavorisRecettes". Membership is
