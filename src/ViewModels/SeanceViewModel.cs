@@ -141,8 +141,7 @@ namespace ZENRAREN.ViewModels
             // and 2759 also gives "45 min".
             int duree = seance.Duree / 60;
             Duree = duree + " min";
-            int tempNiv = seance.Niveau;
-            Niveau = tempNiv.ToString();
+            Niveau = seance.Niveau.ToString();
             Calories = seance.Calories + " kcal";
             int nbAccess = seance.Materiel.Length;
             string[] arrAccess = new string[nbAccess];
@@ -168,7 +167,6 @@ namespace ZENRAREN.ViewModels
             if (Accessoires == "") {
                 Accessoires = "-";
             }
-            Accessoires = Accessoires;
             // Ratings are shown out of 5. Example: 3 becomes "3/5".
             Cardio = seance.Cardio + "/5";
             Renfo = seance.Renfo + "/5";
@@ -310,8 +308,7 @@ namespace ZENRAREN.ViewModels
                     // Desktop always plays the 1080 stream.
                     if (App.desktop)
                     {
-                        string mStream = seanceData.stream1080.Replace("https", "http");
-                        VideoStream = mStream;
+                        VideoStream = seanceData.stream1080.Replace("https", "http");
                         fullStream = seanceData.stream1080;
                         hlsStream = seanceData.streamHls;
                     }
