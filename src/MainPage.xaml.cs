@@ -76,7 +76,7 @@ namespace ZENRAREN
                 // Index 0 is never removed, so the tab goes back to its root page.
                 for(int i = currentStack.Children.Count-1;i > 0;i--) { currentStack.Children.RemoveAt(i); }
                // ---
-               (currentStack.Children[0] as ContentView).IsVisible = true;
+               currentStack.Children[0].IsVisible = true;
                // The stack stays transparent while it swaps pages and scrolls to the top. It
                // becomes opaque once that is done.
                currentStack.Opacity = 0;
@@ -105,7 +105,7 @@ namespace ZENRAREN
                 await MainScrollView.ScrollToAsync(0,0,false);
                 // With hidden, the root page is hidden, and HideLoader is not called below. The
                 // loader stays up and canInteract stays false until a later HideLoader.
-                if(hidden) { (currentStack.Children[0] as ContentView).IsVisible = false; }
+                if(hidden) { currentStack.Children[0].IsVisible = false; }
                 // ---
                 previousStack.IsVisible = false;
                 // ---
@@ -141,7 +141,7 @@ namespace ZENRAREN
             await                         MainScrollView.ScrollToAsync(0,0,false);
             currentStack.Children.Add(pageView.contentView);
             OnContentAppearing(currentContentView);
-            (currentStack.Children[lastChild] as ContentView).IsVisible = false;
+            currentStack.Children[lastChild].IsVisible = false;
             // If closeLoader is false, the overlay stays up and canInteract stays false until some
             // caller runs HideLoader.
             if(closeLoader) { await HideLoader(); }
@@ -212,9 +212,9 @@ namespace ZENRAREN
             int lastChild = currentStack.Children.Count-1;
             // With zero or one child this is already the root, so there is nothing to pop.
             if(lastChild < 1) { canRefresh = true; return; }
-            (currentStack.Children[lastChild] as ContentView).IsVisible = false;
+            currentStack.Children[lastChild].IsVisible = false;
             currentStack.Children.RemoveAt(lastChild);
-            (currentStack.Children[lastChild-1] as ContentView).IsVisible = true;
+            currentStack.Children[lastChild-1].IsVisible = true;
             currentContentView  = previousContentView[lastChild-1];
             previousContentView.RemoveAt(lastChild-1);
             OnContentAppearing(currentContentView);
