@@ -174,13 +174,13 @@ namespace ZENRAREN.ViewModels
     {
       CategorieRecetteItems = new ObservableCollection<CategorieRecetteItem>();
 
-      ThemeRecette temp = new ThemeRecette();
+      ThemeRecette themeRecette = new ThemeRecette();
 
-      for(int i = 0; i < temp.nomTheme.Length; i++)
+      for(int i = 0; i < themeRecette.nomTheme.Length; i++)
       {
         // A theme's Id is its 0-based position in nomTheme, and NbRecettesTheme takes that index
         // as is. Thematique = true tells the list page which kind of id it receives.
-        CategorieRecetteItems.Add(new CategorieRecetteItem() { Nom = temp.nomTheme[i], Id = i, Recettes = App.data.NbRecettesTheme(i).ToString() + " recettes", Thematique = true });
+        CategorieRecetteItems.Add(new CategorieRecetteItem() { Nom = themeRecette.nomTheme[i], Id = i, Recettes = App.data.NbRecettesTheme(i).ToString() + " recettes", Thematique = true });
       }
       OnPropertyChanged("CategorieRecetteItems");
       TriRecettesBorder = 0;
