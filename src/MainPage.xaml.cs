@@ -233,8 +233,7 @@ namespace ZENRAREN
         private void OnScrollViewScrolled(object sender, ScrolledEventArgs e) {
             // For example, with content 2000 high and a view 800 high, any ScrollY of 1190 or more
             // calls LoadContent on every scroll event.
-            var distanceFromBottom      = MainScrollView.ContentSize.Height - MainScrollView.Height - 10;
-            if(distanceFromBottom <= e.ScrollY && canRefresh) {
+            if(MainScrollView.ContentSize.Height - MainScrollView.Height - 10 <= e.ScrollY && canRefresh) {
                 if(currentContentView is SeancesListeView)  { App.seancesListeViewModel.LoadContent(); }
                 if(currentContentView is RecettesListeView) { App.recettesListeViewModel.LoadContent(); }
             }
