@@ -19,7 +19,7 @@ namespace ZENRAREN.Views
         public RecetteView(int id)
         {
             // Le modèle des ingrédients (IngredientItemTemplate du XAML) doit exister avant InitializeComponent.
-            Resources.Add("IngredientItemTemplate", new DataTemplate(new ch { parentValues = new object[] { this } }.LoadDataTemplate));
+            Resources.Add("IngredientItemTemplate", new DataTemplate(new IngredientTemplate { parents = new object[] { this } }.CreateIngredientListItemView));
 
             InitializeComponent();
 
@@ -111,12 +111,12 @@ namespace ZENRAREN.Views
 			return Application.Current.Resources[key];
 		}
 
-        private sealed partial class ch
+        private sealed class IngredientTemplate
         {
             // Les parents dont les ressources sont cherchées avant celles de l'application.
-            internal object[] parentValues;
+            internal object[] parents;
 
-            internal object LoadDataTemplate()
+            internal object CreateIngredientListItemView()
             {
                 FlexLayout flexLayout = new FlexLayout
                 {
@@ -161,9 +161,9 @@ namespace ZENRAREN.Views
             /// </summary>
             private object FindResource(string key)
             {
-                if (parentValues != null)
+                if (parents != null)
                 {
-                    foreach (object parent in parentValues)
+                    foreach (object parent in parents)
                     {
                         if (parent is VisualElement element && element.Resources.TryGetValue(key, out object value))
                             return value;
