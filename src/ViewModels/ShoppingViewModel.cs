@@ -207,8 +207,8 @@ namespace ZENRAREN.ViewModels
                 }
 
                 // Jours holds Jour ids, not positions in App.data. Each id is resolved by lookup.
-                int pageP = _programme.Jours[jourIndex];
-                Models.Jour jourP = App.data.Jour(pageP);
+                int jourId = _programme.Jours[jourIndex];
+                Models.Jour jourP = App.data.Jour(jourId);
 
                 // Petit déjeuner
 
