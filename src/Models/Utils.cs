@@ -26,20 +26,20 @@ namespace ZENRAREN.Models
         }
 
         /// <summary>
-        /// Sans flag, la clé appartient à l'utilisateur courant : elle est préfixée par son id,
-        /// e.g. "12_Badges". Avec flag, la clé est commune à l'appareil et reste telle quelle.
+        /// Si commune est faux, la clé appartient à l'utilisateur courant : elle est préfixée par son id,
+        /// e.g. "12_Badges". Si commune est vrai, la clé est commune à l'appareil et reste telle quelle.
         /// </summary>
-        private static string Cle(string key, bool flag)
+        private static string Cle(string key, bool commune)
         {
-            return flag ? key : App.user.Id + "_" + key;
+            return commune ? key : App.user.Id + "_" + key;
         }
 
         /// <summary>
         /// Types stockés : string, bool, int, long, float, DateTime.
         /// </summary>
-        public static T GetData<T>(string key, T defaultValue, bool flag = false)
+        public static T GetData<T>(string key, T defaultValue, bool commune = false)
         {
-            key = Cle(key, flag);
+            key = Cle(key, commune);
             object valeur = defaultValue;
             if (typeof(T) == typeof(string)) valeur = Preferences.Get(key, (string)valeur);
             else if (defaultValue is bool b) valeur = Preferences.Get(key, b);
@@ -58,9 +58,9 @@ namespace ZENRAREN.Models
             return GetData(key, "");
         }
 
-        public static void SetData<T>(string key, T value, bool flag = false)
+        public static void SetData<T>(string key, T value, bool commune = false)
         {
-            key = Cle(key, flag);
+            key = Cle(key, commune);
             object valeur = value;
             if (valeur is bool b) Preferences.Set(key, b);
             else if (valeur is int i) Preferences.Set(key, i);
