@@ -28,11 +28,11 @@ namespace ZENRAREN.Views
             BindingContext = new RecetteViewModel(id);
 
             // Les listes de tags et de thématiques prennent les modèles construits plus bas.
-            BindableLayout.SetItemTemplate(ListeTags, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(ListeTags, new DataTemplate(CreateTagTemplate));
             BindableLayout.SetItemTemplate(ListeThemes, CreateThematiqueTemplate());
         }
 
-        internal object LoadDataTemplate()
+        internal object CreateTagTemplate()
         {
             var frame = new Frame
             {
