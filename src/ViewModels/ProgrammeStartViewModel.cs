@@ -96,14 +96,14 @@ namespace ZENRAREN.ViewModels
 
             // Check badges éventuels
             string pTerminesList = Utils.GetData("ProgrammesTerminesId", "");
-            List<string> pAFList = new List<string>();
-            pAFList = pTerminesList.Split(new char[] { ',' }).ToList();
+            List<string> programmesTermines = new List<string>();
+            programmesTermines = pTerminesList.Split(new char[] { ',' }).ToList();
             // Supprimer l'entrée vide
-            pAFList.Remove("");
+            programmesTermines.Remove("");
             // Example: ",2,5" gives a count of 2. badgePossible is false if this id already
             // finished once, so it never counts twice.
-            nbProgrammesTermines = pAFList.Count;
-            badgePossible = !pAFList.Contains(id.ToString());
+            nbProgrammesTermines = programmesTermines.Count;
+            badgePossible = !programmesTermines.Contains(id.ToString());
 
             Continuer = new Command(OnContinuerProgramme);
             Commencer = new Command(OnCommencerProgramme);
