@@ -13,10 +13,10 @@ namespace ZENRAREN.Views
 			BindingContext = new ViewModels.ProfilViewModel();
             Badges.SetBinding(BindableLayout.ItemsSourceProperty, "BadgeItems");
             // The factory runs once per badge, so each image gets its own tap recognizer.
-            BindableLayout.SetItemTemplate(Badges, new DataTemplate(BuildDataTemplate));
+            BindableLayout.SetItemTemplate(Badges, new DataTemplate(CreateBadgeTemplate));
 		}
 
-        private object BuildDataTemplate()
+        private object CreateBadgeTemplate()
         {
             var tapGesture = new TapGestureRecognizer();
             // Resolved on each badge item rather than the page's context, so every item must
