@@ -270,12 +270,10 @@ namespace ZENRAREN.ViewModels
         private async void AfficheSucces()
         {
             if (App.landscapeMode) {
-                Badge b = badgesGagnes[0];
-                var badgePage = new BadgePageLS(b, true, null, this);
+                var badgePage = new BadgePageLS(badgesGagnes[0], true, null, this);
                 await Application.Current.MainPage.Navigation.PushModalAsync(badgePage, false);
             } else {
-                Badge b = badgesGagnes[0];
-                var badgePage = new BadgePage(b, true, null, this);
+                var badgePage = new BadgePage(badgesGagnes[0], true, null, this);
                 await Application.Current.MainPage.Navigation.PushModalAsync(badgePage, false);
             }
             badgesGagnes.RemoveAt(0);
