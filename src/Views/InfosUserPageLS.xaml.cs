@@ -49,10 +49,10 @@ namespace ZENRAREN.Views
 
             var backIcon = new Image
             {
-                Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension
+                Source = (ImageSource)new ImageResourceExtension
                 {
                     Source = "ZENRAREN.Images.Icones.chevron-gauche.png"
-                }).ProvideValue(null)
+                }.ProvideValue(null)
             };
 
             var backButton = new Frame

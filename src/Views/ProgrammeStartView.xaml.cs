@@ -319,7 +319,7 @@ namespace ZENRAREN.Views
 
         private static ImageSource ImageFromResources(string resource)
         {
-            return (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = resource }).ProvideValue(null);
+            return (ImageSource)new ImageResourceExtension { Source = resource }.ProvideValue(null);
         }
 
         private static T FromResources<T>(string key)

@@ -300,7 +300,7 @@ namespace ZENRAREN.Views
 
         private static ImageSource ImageResource(string source)
         {
-            return (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = source }).ProvideValue(null);
+            return (ImageSource)new ImageResourceExtension { Source = source }.ProvideValue(null);
         }
 
         private static TapGestureRecognizer CreerTap(string commande)

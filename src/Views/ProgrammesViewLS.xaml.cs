@@ -187,7 +187,7 @@ namespace ZENRAREN.Views
 
             var badgeImage = new Image
             {
-                Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = "ZENRAREN.Images.Icones.marque.png" }).ProvideValue(null)
+                Source = (ImageSource)new ImageResourceExtension { Source = "ZENRAREN.Images.Icones.marque.png" }.ProvideValue(null)
             };
             badgeContent.Children.Add(badgeImage);
             badgeFrame.Content = badgeContent;
