@@ -168,10 +168,10 @@ namespace ZENRAREN.ViewModels {
             Int32 numJour = indexDuJour + 1;
             TexteJour = string.Format("Jour {0}", numJour);
             this.OnPropertyChanged("TexteJour");
-            Int32 joursEcoules = (Int32)this.joursEcoules - 1;
+            Int32 indexAujourdhui = (Int32)this.joursEcoules - 1;
             // Offset between the shown day and today's day. If today is index 4 and index 2 is
             // shown, recul is -2 and the date shown is two days ago.
-            Int32 recul = (indexDuJour - joursEcoules);
+            Int32 recul = (indexDuJour - indexAujourdhui);
             DateTime day = aujourdhui.AddDays(recul);
             // French weekday name, day number and month name.
             DateFr = day.ToString("dddd d MMMM", CultureInfo.CreateSpecificCulture("fr-FR"));
