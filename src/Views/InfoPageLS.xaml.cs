@@ -20,7 +20,7 @@ namespace ZENRAREN.Views
             InfoViewModel infoViewModel = new InfoViewModel() { infoPageLS = this };
             BindingContext = infoViewModel;
             // The Version label is only created by InitializeComponent, so this must follow it.
-            Version.Text = "2.3.6";
+            Version.Text = App.version;
         }
 
         /// <summary>
