@@ -266,11 +266,11 @@ namespace ZENRAREN.ViewModels
         /// </summary>
         public void UpdateProgrammeEnCours(int progId = 0)
         {
-            int progId2 = progId > 0 ? progId : Utils.GetData("ProgrammeEnCours", 0, false);
-            programmeId = progId2;
+            int progEnCours = progId > 0 ? progId : Utils.GetData("ProgrammeEnCours", 0, false);
+            programmeId = progEnCours;
             seanceId = 0;
-            if (progId2 > 0) {
-                Programme programme = App.data.Programme(progId2);
+            if (progEnCours > 0) {
+                Programme programme = App.data.Programme(progEnCours);
                 ProgrammeTexte = programme.Nom;
                 ProgrammeTexteColor = (Color)Application.Current.Resources["DimTextColor"];
                 ProgrammeTexteTransform = TextTransform.Uppercase;
