@@ -174,8 +174,7 @@ namespace ZENRAREN.Views
 			{ 
 				Message.Text += "\nLe DJ est en place, derrière sa platine, avec du gros son.";
 				await Sleep();
-				var client = App.httpClient;
-				var response = await client.GetAsync("https://content.example/app/json/motivation", HttpCompletionOption.ResponseContentRead);
+				var response = await App.httpClient.GetAsync("https://content.example/app/json/motivation", HttpCompletionOption.ResponseContentRead);
 				// An error page is no phrase: the stored one is kept.
 				response.EnsureSuccessStatusCode();
 				var content = await response.Content.ReadAsStringAsync();

@@ -340,11 +340,8 @@ namespace ZENRAREN.Views
             if (Device.Idiom != TargetIdiom.Desktop)
                 return;
 
-            double currentScreenHeight = Height;
-            double currentScreenWidth = Width;
-
-            App.screenHeight = currentScreenHeight;
-            App.screenWidth = currentScreenWidth;
+            App.screenHeight = Height;
+            App.screenWidth = Width;
 
             
         }

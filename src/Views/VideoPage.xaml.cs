@@ -52,9 +52,7 @@ namespace ZENRAREN.Views
             // Position is set, so playback starts at the saved position rather than at zero.
             await Task.Delay(100);
 
-            var d = new TimeSpan(_streamInfo.Position.Ticks);
-
-            VideoFS.Position = d;
+            VideoFS.Position = _streamInfo.Position;
 
             VideoFS.Play();
 
