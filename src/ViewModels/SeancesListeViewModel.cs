@@ -104,12 +104,12 @@ namespace ZENRAREN.ViewModels
     private Task<int> AddContentAsync()
     {
       int max = Math.Min(MAX_ITEMS_TO_LOAD * loadStep, seances.Length);
-      int n = 0;
+      int numResultsLoaded = 0;
 
       //Def of objet to display
       string inst = "";
       string nom = "";
-      string u = (App.landscapeMode) ? "min." : "mn";
+      string unite = (App.landscapeMode) ? "min." : "mn";
 
       int i = currentIndex;
       while(i < max)
@@ -148,7 +148,7 @@ namespace ZENRAREN.ViewModels
         {
           Id = seances[i].Id,
           Nom = nom,
-          Duree = (seances[i].Duree / 60).ToString() + " " + u,
+          Duree = (seances[i].Duree / 60).ToString() + " " + unite,
           Calories = $"{seances[i].Calories} Kcal.",
           Favori = fav,
           Termine = termine,
@@ -162,7 +162,7 @@ namespace ZENRAREN.ViewModels
 
         i++;
         currentIndex++;
-        n++;
+        numResultsLoaded++;
       }
       loadStep++;
       // moreContent turns false once currentIndex reaches the end of seances.
@@ -170,7 +170,7 @@ namespace ZENRAREN.ViewModels
       if(App.landscapeMode) App.mainPageLS.canRefresh = moreContent;
       else App.mainPage.canRefresh = moreContent;
         
-      return Task.FromResult(n);
+      return Task.FromResult(numResultsLoaded);
     }
 
 
