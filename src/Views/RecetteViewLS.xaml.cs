@@ -131,7 +131,7 @@ namespace ZENRAREN.Views
 
             // The indexer throws if a key is missing from the app resources; FontSize and
             // FontAttributes set here override the style's setters.
-            var label1 = new Label
+            var bulletLabel = new Label
             {
                 Text = "•",
                 TextColor = (Color)Application.Current.Resources["DarkTextColor"],
@@ -139,9 +139,9 @@ namespace ZENRAREN.Views
                 FontSize = 20,
                 FontAttributes = FontAttributes.Italic,
             };
-            flexLayout.Children.Add(label1);
+            flexLayout.Children.Add(bulletLabel);
 
-            var label2 = new Label
+            var nameLabel = new Label
             {
                 TextColor = (Color)Application.Current.Resources["AltTextColor"],
                 Style = (Style)Application.Current.Resources["NormalFont"],
@@ -150,10 +150,10 @@ namespace ZENRAREN.Views
             };
             // nameof checks only the name; if the BindingContext is not an IngredientListItem, the
             // text stays empty.
-            label2.SetBinding(Label.TextProperty, nameof(IngredientListItem.Nom));
-            flexLayout.Children.Add(label2);
+            nameLabel.SetBinding(Label.TextProperty, nameof(IngredientListItem.Nom));
+            flexLayout.Children.Add(nameLabel);
 
-            var label3 = new Label
+            var separatorLabel = new Label
             {
                 Text = " / ",
                 TextColor = (Color)Application.Current.Resources["AltTextColor"],
@@ -161,17 +161,17 @@ namespace ZENRAREN.Views
                 FontSize = 18
             };
             // Add order sets reading order: bullet, name, separator, quantity.
-            flexLayout.Children.Add(label3);
+            flexLayout.Children.Add(separatorLabel);
 
-            var label4 = new Label
+            var quantityLabel = new Label
             {
                 TextColor = (Color)Application.Current.Resources["AltTextColor"],
                 Style = (Style)Application.Current.Resources["NormalFont"],
                 FontSize = 18,
                 FontAttributes = FontAttributes.Italic
             };
-            label4.SetBinding(Label.TextProperty, nameof(IngredientListItem.Quantite));
-            flexLayout.Children.Add(label4);
+            quantityLabel.SetBinding(Label.TextProperty, nameof(IngredientListItem.Quantite));
+            flexLayout.Children.Add(quantityLabel);
 
             return flexLayout;
         }
