@@ -91,13 +91,13 @@ namespace ZENRAREN.ViewModels
       TagsVisible = TagItems.Count > 0;
 
       int n = recette.Categorie.Length;
-      string[] s = new string[n];
+      string[] nomsCategories = new string[n];
       for(int i = 0; i < n; i++)
       {
         // Category 0 still takes a slot as an empty string, so {3, 0} gives "Name3 / ".
-        s[i] =  recette.Categorie[i] != 0 ? App.data.CategorieRecette(recette.Categorie[i]).Nom : "";
+        nomsCategories[i] =  recette.Categorie[i] != 0 ? App.data.CategorieRecette(recette.Categorie[i]).Nom : "";
       }
-      CategorieRecette = string.Join(" / ", s);
+      CategorieRecette = string.Join(" / ", nomsCategories);
 
       Personnes = recette.Personnes + " pers.";
       Preparation = $"{recette.Preparation} mn";
