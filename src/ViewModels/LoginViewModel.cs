@@ -56,11 +56,11 @@ namespace ZENRAREN.ViewModels
 
 		public LoginViewModel()
 		{
-			var ra = App.random.Next(1, 7);
+			var imgRand = App.random.Next(1, 7);
 
 			var ls = App.landscapeMode ? "LS" : "";
 
-			StartImage = ImageSource.FromResource($"ZENRAREN.Images.Start.Start{ls}{ra}.jpg");
+			StartImage = ImageSource.FromResource($"ZENRAREN.Images.Start.Start{ls}{imgRand}.jpg");
 			ImageHeight = App.screenHeight;
 
 			var lastUser = Utils.GetData("DernierUtilisateur", "0", true);
