@@ -1,5 +1,6 @@
 using GoogleCast;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using ZENRAREN.Interfaces;
 using ZENRAREN.Models;
@@ -144,9 +145,9 @@ namespace ZENRAREN.Views
             VideoFS.Pause();
 
             var action = await Application.Current.MainPage.DisplayActionSheet("Caster la vidéo vers", "Annuler", null,
-                System.Linq.Enumerable.ToArray<string>(System.Linq.Enumerable.Select(castDevices, (castDevice) => castDevice.FriendlyName)));
+                castDevices.Select((castDevice) => castDevice.FriendlyName).ToArray());
 
-            selectedCastDevice = System.Linq.Enumerable.SingleOrDefault(castDevices, (castDevice) => castDevice.FriendlyName == action);
+            selectedCastDevice = castDevices.SingleOrDefault((castDevice) => castDevice.FriendlyName == action);
 
             // Cancel returns "Annuler", which matches no FriendlyName, so either check resumes
             // local playback.
